@@ -180,7 +180,7 @@ public class UIFriendStageInfo : UIWindow
 	public override void OnUpdate()
 	{
 		base.OnUpdate();
-		if(this.uiWindowState != UIWindowStateEnum.Show)
+		if(this.uiWindowState != UIWindow.UIWindowState.Show)
 			return;
 	}
 

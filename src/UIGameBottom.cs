@@ -1,8 +1,6 @@
 using UnityEngine;
-using ZalsaRix.Assets.Scripts;
 using System.Collections.Generic;
 using SmartLocalization;
-using ZalsaRix.Config;
 
 public class UIGameBottom : UIWindow
 {

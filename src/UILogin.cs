@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Kii;
 using UnityEngine;
 
 public class UILogin : UIWindow {

@@ -88,7 +88,7 @@ public class UITip : MonoBehaviour
         m_loadCount = 0;
     }
 
-    public void hideLoad(bool isSuccess)
+    public void hideLoad(bool isSuccess = false)
     {
         m_loadCount--;
 

@@ -1,0 +1,8 @@
+/// <summary>
+/// What a friend request asks for.
+/// </summary>
+public enum AskFrinedType
+{
+    heart,
+    key
+}

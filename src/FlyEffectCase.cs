@@ -1,0 +1,4 @@
+public enum FlyEffectCase
+{
+    OPEN_BALL_CONTAINER
+}

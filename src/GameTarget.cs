@@ -1,0 +1,7 @@
+// The goal of a stage.
+public enum GameTarget
+{
+    GetScore,
+    ClearJelly,
+    ClearChoco
+}

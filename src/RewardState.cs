@@ -1,0 +1,7 @@
+// Answer to a reward code.
+public enum RewardState
+{
+    GetRewardSuccess,
+    CodeNotExist,
+    CodeHasBeenUsed
+}

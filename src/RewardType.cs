@@ -1,0 +1,5 @@
+// Kind of a reward code's reward; the server sends it as a number.
+public enum RewardType
+{
+    None
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Story dialog at the bottom of a level.
+/// </summary>
+public class UIDialog : UIWindow
+{
+}

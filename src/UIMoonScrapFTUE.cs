@@ -1,0 +1,6 @@
+/// <summary>
+/// Tutorial for the moon scrap item.
+/// </summary>
+public class UIMoonScrapFTUE : UIWindow
+{
+}

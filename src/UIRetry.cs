@@ -1,0 +1,6 @@
+/// <summary>
+/// Retry prompt after a failed level.
+/// </summary>
+public class UIRetry : UIWindow
+{
+}

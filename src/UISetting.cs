@@ -1,0 +1,6 @@
+/// <summary>
+/// Settings window; closed by the back key.
+/// </summary>
+public class UISetting : UIWindow
+{
+}

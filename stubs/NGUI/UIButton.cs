@@ -1,0 +1,227 @@
+// Stand-in for NGUI (UI toolkit): a small working replacement of its controls and helpers.
+// A click is NGUI's "OnClick" message; send it to the button (or call OnClick) to click.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class EventDelegate
+{
+    public delegate void Callback();
+
+    Callback m_callback;
+
+    public EventDelegate(Callback call)
+    {
+        m_callback = call;
+    }
+
+    public void Execute()
+    {
+        if (m_callback != null)
+            m_callback();
+    }
+
+    // Replaces the list's callbacks with this one.
+    public static void Set(List<EventDelegate> list, Callback call)
+    {
+        if (list == null)
+            return;
+        list.Clear();
+        list.Add(new EventDelegate(call));
+    }
+
+    // Adds a callback the list does not hold yet.
+    public static void Add(List<EventDelegate> list, Callback call)
+    {
+        if (list == null)
+            return;
+        for (int i = 0; i < list.Count; ++i)
+        {
+            if (list[i].m_callback == call)
+                return;
+        }
+        list.Add(new EventDelegate(call));
+    }
+
+    // Runs a copy of the list, so a callback may change it.
+    public static void Execute(List<EventDelegate> list)
+    {
+        if (list == null)
+            return;
+        EventDelegate[] calls = list.ToArray();
+        for (int i = 0; i < calls.Length; ++i)
+            calls[i].Execute();
+    }
+}
+
+public class UIButton : MonoBehaviour
+{
+    public List<EventDelegate> onClick = new List<EventDelegate>();
+    // The object whose sprite and color show the button's state; this object when not set.
+    public GameObject tweenTarget;
+
+    [SerializeField] bool m_isEnabled = true;
+    [SerializeField] string m_normalSprite;
+    [SerializeField] Color m_defaultColor = Color.white;
+
+    public bool isEnabled
+    {
+        get { return enabled && m_isEnabled; }
+        set { m_isEnabled = value; }
+    }
+
+    public string normalSprite
+    {
+        get { return m_normalSprite; }
+        set
+        {
+            m_normalSprite = value;
+            UISprite sprite = Target().GetComponent<UISprite>();
+            if (sprite != null)
+                sprite.spriteName = value;
+        }
+    }
+
+    public Color defaultColor
+    {
+        get { return m_defaultColor; }
+        set
+        {
+            m_defaultColor = value;
+            UIWidget widget = Target().GetComponent<UIWidget>();
+            if (widget != null)
+                widget.color = value;
+        }
+    }
+
+    GameObject Target()
+    {
+        return tweenTarget != null ? tweenTarget : gameObject;
+    }
+
+    public void OnClick()
+    {
+        if (isEnabled && gameObject.activeInHierarchy)
+            EventDelegate.Execute(onClick);
+    }
+}
+
+public class UIToggle : MonoBehaviour
+{
+    public bool value;
+}
+
+// Passes input on to target (a scroll view's drag area); nothing sends input here.
+public class UIForwardEvents : MonoBehaviour
+{
+    public GameObject target;
+}
+
+// Lays out its active children in cells, maxPerLine to a line (0: one line).
+public class UIGrid : MonoBehaviour
+{
+    public enum Arrangement { Horizontal, Vertical }
+
+    public Arrangement arrangement = Arrangement.Horizontal;
+    public int maxPerLine;
+    public float cellWidth = 200f;
+    public float cellHeight = 200f;
+    public bool repositionNow;
+
+    void Start()
+    {
+        Reposition();
+    }
+
+    void Update()
+    {
+        if (repositionNow)
+        {
+            repositionNow = false;
+            Reposition();
+        }
+    }
+
+    public void Reposition()
+    {
+        int x = 0;
+        int y = 0;
+        Transform t = transform;
+        for (int i = 0; i < t.childCount; ++i)
+        {
+            Transform child = t.GetChild(i);
+            if (!child.gameObject.activeSelf)
+                continue;
+            float z = child.localPosition.z;
+            if (arrangement == Arrangement.Horizontal)
+                child.localPosition = new Vector3(cellWidth * x, -cellHeight * y, z);
+            else
+                child.localPosition = new Vector3(cellWidth * y, -cellHeight * x, z);
+            if (++x >= maxPerLine && maxPerLine > 0)
+            {
+                x = 0;
+                ++y;
+            }
+        }
+    }
+}
+
+// Moves its content by moving itself; the panel's clip offset moves back so the clip area stays put.
+public class UIScrollView : MonoBehaviour
+{
+    bool m_saved;
+    Vector3 m_startPos;
+    Vector2 m_startOffset;
+
+    void Save()
+    {
+        if (m_saved)
+            return;
+        m_saved = true;
+        m_startPos = transform.localPosition;
+        UIPanel panel = GetComponent<UIPanel>();
+        if (panel != null)
+            m_startOffset = panel.clipOffset;
+    }
+
+    void Awake()
+    {
+        Save();
+    }
+
+    public void MoveRelative(Vector3 relative)
+    {
+        Save();
+        transform.localPosition += relative;
+        UIPanel panel = GetComponent<UIPanel>();
+        if (panel != null)
+            panel.clipOffset = new Vector2(panel.clipOffset.x - relative.x, panel.clipOffset.y - relative.y);
+    }
+
+    // Back to where it started.
+    public void ResetPosition()
+    {
+        Save();
+        transform.localPosition = m_startPos;
+        UIPanel panel = GetComponent<UIPanel>();
+        if (panel != null)
+            panel.clipOffset = m_startOffset;
+    }
+}
+
+public static class NGUITools
+{
+    // A copy of prefab under parent, at the parent's origin.
+    public static GameObject AddChild(GameObject parent, GameObject prefab)
+    {
+        GameObject go = Object.Instantiate(prefab) as GameObject;
+        if (go != null && parent != null)
+        {
+            Transform t = go.transform;
+            t.parent = parent.transform;
+            t.localPosition = Vector3.zero;
+            t.localRotation = Quaternion.identity;
+            t.localScale = Vector3.one;
+        }
+        return go;
+    }
+}

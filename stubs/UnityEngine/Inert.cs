@@ -1,0 +1,173 @@
+// Stand-in for UnityEngine (engine): inert screen, input, camera, physics, GUI, rendering and animation parts.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class Screen
+    {
+        public static int width = 640, height = 960;
+    }
+
+    public enum KeyCode { None, Escape = 27, Space = 32, Mouse0 = 323, Mouse1, Mouse2 }
+
+    // keys are set by a test; Engine.Reset clears them
+    public static class Input
+    {
+        public static Vector3 mousePosition, acceleration;
+        public static List<KeyCode> keys = new List<KeyCode>(), keysDown = new List<KeyCode>(), keysUp = new List<KeyCode>();
+
+        internal static void Reset()
+        {
+            mousePosition = acceleration = Vector3.zero;
+            keys.Clear(); keysDown.Clear(); keysUp.Clear();
+        }
+        public static bool GetKey(KeyCode key) { return keys.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
+        public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
+    }
+
+    public class Camera : Behaviour
+    {
+        public float fieldOfView = 60f;
+        public static Camera[] allCameras
+        {
+            get
+            {
+                List<Camera> l = new List<Camera>();
+                foreach (GameObject go in Engine.Objects())
+                    if (go.activeInHierarchy)
+                        foreach (Camera c in go.GetComponents<Camera>()) if (c.enabled) l.Add(c);
+                return l.ToArray();
+            }
+        }
+
+        // a plain perspective camera looking down its forward axis
+        float Scale(float z) { return 2f * z * (float)System.Math.Tan(fieldOfView * Mathf.Deg2Rad / 2f); }
+
+        public Vector3 WorldToViewportPoint(Vector3 p)
+        {
+            Vector3 l = transform.InverseTransformPoint(p);
+            float h = Scale(l.z), w = h * Screen.width / Screen.height;
+            return h == 0 ? new Vector3(0.5f, 0.5f, l.z) : new Vector3(0.5f + l.x / w, 0.5f + l.y / h, l.z);
+        }
+        public Vector3 ViewportToWorldPoint(Vector3 v)
+        {
+            float h = Scale(v.z), w = h * Screen.width / Screen.height;
+            return transform.TransformPoint(new Vector3((v.x - 0.5f) * w, (v.y - 0.5f) * h, v.z));
+        }
+        public Vector3 WorldToScreenPoint(Vector3 p) { return ViewportToScreenPoint(WorldToViewportPoint(p)); }
+        public Vector3 ScreenToWorldPoint(Vector3 s) { return ViewportToWorldPoint(ScreenToViewportPoint(s)); }
+        public Vector3 ViewportToScreenPoint(Vector3 v) { return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z); }
+        public Vector3 ScreenToViewportPoint(Vector3 s) { return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
+        public Ray ScreenPointToRay(Vector3 s)
+        {
+            Vector3 far = ScreenToWorldPoint(new Vector3(s.x, s.y, 1f));
+            return new Ray(transform.position, far - transform.position);
+        }
+    }
+
+    public struct RaycastHit
+    {
+        public Collider collider;
+        public Transform transform { get { return collider == null ? null : collider.transform; } }
+    }
+
+    // no colliders are ever hit
+    public static class Physics
+    {
+        public static bool Raycast(Ray ray, out RaycastHit hit, float distance) { hit = new RaycastHit(); return false; }
+        public static bool Raycast(Ray ray, out RaycastHit hit) { hit = new RaycastHit(); return false; }
+    }
+
+    public class Collider : Component
+    {
+        public bool enabled = true;
+    }
+    public class BoxCollider : Collider { }
+
+    public class Material : Object
+    {
+        public Texture mainTexture;
+        public int renderQueue = 3000;
+        public Material() { }
+        public Material(Material source) { mainTexture = source.mainTexture; renderQueue = source.renderQueue; }
+        Dictionary<string, object> m_values = new Dictionary<string, object>();
+        public void SetColor(string name, Color value) { m_values[name] = value; }
+        public void SetVector(string name, Vector4 value) { m_values[name] = value; }
+    }
+
+    public class Renderer : Component
+    {
+        public bool enabled = true;
+        public Material sharedMaterial;
+        // the first read gives the renderer its own copy, as in Unity
+        public Material material
+        {
+            get
+            {
+                if (m_own == null) m_own = sharedMaterial == null ? new Material() : new Material(sharedMaterial);
+                sharedMaterial = m_own;
+                return m_own;
+            }
+            set { m_own = sharedMaterial = value; }
+        }
+        Material m_own;
+    }
+
+    public class MeshRenderer : Renderer { }
+
+    public class ParticleSystem : Component
+    {
+        public bool isPlaying;
+        public void Play() { isPlaying = true; }
+    }
+
+    public class Animator : Behaviour
+    {
+        public float speed = 1f;
+        public string state;
+        public void Play(string stateName) { state = stateName; }
+    }
+
+    public class Animation : Behaviour
+    {
+        public bool isPlaying;
+        public bool Play() { isPlaying = true; return true; }
+        public bool Play(string animationName) { isPlaying = true; return true; }
+        public void Stop() { isPlaying = false; }
+    }
+
+    public static class RenderSettings
+    {
+        public static bool fog;
+        public static Color fogColor;
+        public static float fogStartDistance, fogEndDistance;
+    }
+
+    public class GUIStyle
+    {
+        public GUIStyle() { }
+        public GUIStyle(GUIStyle other) { }
+        public int fontSize;
+    }
+
+    public class GUISkin
+    {
+        public GUIStyle textArea = new GUIStyle();
+    }
+
+    // draws nothing; buttons are never pressed
+    public static class GUI
+    {
+        public delegate void WindowFunction(int id);
+        public static Color contentColor = Color.white;
+        public static GUISkin skin = new GUISkin();
+        public static bool Button(Rect position, string text) { return false; }
+        public static void Label(Rect position, string text) { }
+        public static string TextField(Rect position, string text) { return text; }
+        public static string TextArea(Rect position, string text, GUIStyle style) { return text; }
+        public static bool Toggle(Rect position, bool value, string text) { return value; }
+        public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { return clientRect; }
+        public static void DragWindow(Rect position) { }
+    }
+}
