@@ -11,6 +11,8 @@ namespace UnityEngine
     {
         public const float FrameTime = 1f / 30f;
         public static List<string> Errors = new List<string>();
+        // No scene files exist: a host or test sets this to create a level's objects once it has loaded.
+        public static Action<string> LevelLoaded;
 
         internal static List<GameObject> s_objects = new List<GameObject>();
         internal static bool s_loadingAsset, s_quit;
@@ -39,6 +41,7 @@ namespace UnityEngine
             if (old.StartsWith(Path.Combine(Path.GetTempPath(), "engine-")) && Directory.Exists(old)) Directory.Delete(old, true);
             Application.persistentDataPath = TempDir();
             Errors.Clear();
+            LevelLoaded = null;
         }
 
         internal static string TempDir()
@@ -380,6 +383,7 @@ namespace UnityEngine
                     if (!go.m_destroyed && go.transform.parent == null && !go.m_keep) Destroy(go, true);
             }
             Application.loadedLevelName = op.m_level;
+            if (LevelLoaded != null) LevelLoaded(op.m_level);
             if (!op.m_additive) SendAll("OnLevelWasLoaded", 0);
             op.isDone = true;
             op.progress = 1f;
