@@ -9,18 +9,11 @@ public static class Program
     {
         int frames = args.Length > 0 ? int.Parse(args[0]) : 150;
         Engine.Reset();
-        Engine.LevelLoaded = CreateLevelObjects;
+        Engine.LevelLoaded = Scenes.Build;
         CreateGlobalObject();
         Engine.RunFrames(frames);
         Debug.Log("Host: ran " + Time.frameCount + " frames, level '" + Application.loadedLevelName + "'");
         return 0;
-    }
-
-    // What the login scene holds besides its windows.
-    public static void CreateLevelObjects(string level)
-    {
-        if (level == "login")
-            new GameObject("FlowerPartilce").AddComponent<ParticleSystem>();
     }
 
     // The launch scene as the engine would load it: fields are set before Awake runs.

@@ -8,7 +8,7 @@ public class StartTests
     [Fact]
     public void LauncherReachesTheLoginScreen()
     {
-        Engine.LevelLoaded = Program.CreateLevelObjects;
+        Engine.LevelLoaded = Scenes.Build;
         Program.CreateGlobalObject();
         Engine.RunFrames(60);
 
@@ -21,5 +21,7 @@ public class StartTests
         Assert.NotNull(UIWindowManager.Singleton.GetUIWindow<UIWait>());
         Assert.NotNull(UIWindowManager.Singleton.GetUIWindow("UIServerNotice"));
         Assert.Empty(Engine.Errors.FindAll(e => e.Contains("Exception")));
+        // Offline, the automatic cloud login ends in its error path.
+        Assert.False(LoginManager.Instance.IsFullLogin);
     }
 }

@@ -3,19 +3,31 @@
 using System.Collections.Generic;
 using UnityEngine;
 
+[System.Serializable]
 public class EventDelegate
 {
     public delegate void Callback();
 
     Callback m_callback;
+    // A callback set in a view: a public method of a script, kept by name as the inspector keeps it.
+    [SerializeField] MonoBehaviour m_target;
+    [SerializeField] string m_methodName;
 
     public EventDelegate(Callback call)
     {
         m_callback = call;
     }
 
+    public EventDelegate(MonoBehaviour target, string methodName)
+    {
+        m_target = target;
+        m_methodName = methodName;
+    }
+
     public void Execute()
     {
+        if (m_callback == null && m_target != null)
+            m_callback = (Callback)System.Delegate.CreateDelegate(typeof(Callback), m_target, m_methodName);
         if (m_callback != null)
             m_callback();
     }

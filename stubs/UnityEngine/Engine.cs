@@ -300,6 +300,16 @@ namespace UnityEngine
                 foreach (object e in l) nl.Add(Remap(e, map));
                 return nl;
             }
+            // a [Serializable] class is copied with its fields, as the engine serializes it; delegates are not kept
+            if (v != null && v.GetType().IsClass && v.GetType().IsSerializable && !(v is string) && !(v is Delegate))
+            {
+                object nv = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(v.GetType());
+                for (Type t = v.GetType(); t != null && t != typeof(object); t = t.BaseType)
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (!typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsNotSerialized)
+                            f.SetValue(nv, Remap(f.GetValue(v), map));
+                return nv;
+            }
             return v;
         }
 
