@@ -12,6 +12,9 @@ public class GameState : State
     {
         GameBgController.Instance.changeBg(GlobalVars.CurStageNum);
         new GameLogic();
+        // The player model picks the stage's tactic (and colours) before the level's windows show.
+        PlayerModel.mInstance.BeforeInitStageLayout();
+        PlayerModel.mInstance.AfterInitStageLayout();
         GameLogic.Singleton.SetGameFlow(TGameFlow.EGameState_Playing);
         m_second = 0;
         UIWindowManager.Singleton.GetUIWindow<UIGameHead>().ShowWindow();

@@ -24,8 +24,8 @@ public class KTPlayPlatform : SocialPlatform
     {
     }
     /// <summary>
-    /// The SDK calls below pass this MonoBehaviour as the receiver, together with handlers on the
-    /// same object cast to KTPlaySDK.
+    /// The SDK calls below pass this MonoBehaviour as the receiver, together with this platform's
+    /// own handlers.
     /// </summary>
     private MonoBehaviour Agent{
         get { return KTPlaySDK.Instance; }
@@ -221,7 +221,7 @@ public class KTPlayPlatform : SocialPlatform
         else
         {
             m_LoginCallback = callback;
-            KTAccountManager.ShowLoginView(true, Agent, ((KTPlaySDK)Agent).OnLoginResult);
+            KTAccountManager.ShowLoginView(true, Agent, OnLoginResult);
         }
     }
     private KTUser GetCurrentAccount()
@@ -448,14 +448,10 @@ public class KTPlayPlatform : SocialPlatform
         }
     }
     
-    /// <summary>
-    /// AllRequest here returns LoginManager's list, so removing from m_receivesRequest changes only
-    /// this platform's local copy.
-    /// </summary>
     public override void deleteRequest(SocialRequest sr)
     {
         LoginManager.Instance.DeleteRequestOnKii(sr.m_requestId);
-        this.m_receivesRequest.Remove(sr);
+        AllRequest.Remove(sr);
     }
     
     /// <summary>
@@ -559,7 +555,7 @@ public class KTPlayPlatform : SocialPlatform
         if (this.IsLogin)
         {
             m_GetFriendsDataCallback = getFriendsCallback;
-            KTFriendship.FriendList(Agent, ((KTPlaySDK)Agent).onGetFriends);
+            KTFriendship.FriendList(Agent, onGetFriends);
         }
         else
         {
@@ -574,7 +570,7 @@ public class KTPlayPlatform : SocialPlatform
     public void onGetFriends(string param)
     {
         bool success = false;
-        m_friends.Clear();
+        m_friends = new List<SocialUser>();
         this.m_friendsList.Clear();
         KTFriendship.KTFriendShipCallbackParams friendShipCallbackParams = new KTFriendship.KTFriendShipCallbackParams(param);
         switch (friendShipCallbackParams.friendshipEventResult)
@@ -662,8 +658,8 @@ public class KTPlayPlatform : SocialPlatform
     public override void ShowSocialUI()
     {
         // Both appear and disappear events go to OnResponse, which acts only on disappear.
-        KTPlay.SetViewDidAppearCallback(Agent, ((KTPlaySDK)Agent).OnResponse);
-        KTPlay.SetViewDidDisappearCallback(Agent,((KTPlaySDK)Agent).OnResponse);
+        KTPlay.SetViewDidAppearCallback(Agent, OnResponse);
+        KTPlay.SetViewDidDisappearCallback(Agent,OnResponse);
         KTPlay.Show();
     }
 

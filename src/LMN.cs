@@ -580,6 +580,8 @@ public class LMN
 	{
 		if(t==ModifyType.ValidBuy)
 			OnValidBuy();
+		if(mEFx.Count==0) // the final stage is passed: no target left to lower
+			return;
 		
 		if(t==ModifyType.ValidBuy)
 		{

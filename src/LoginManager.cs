@@ -957,6 +957,7 @@ public class LoginManager : SynState
                         Int64 t = Int64.Parse(ht["time"].ToString());
                         m_syncTime = timeStampToDate(t);
                         Debug.Log("syncc " + m_syncTime);
+                        PlayerModel.mInstance.OnServerTimeSync();
 
                         if (ht["action"].ToString() == LoginAction.change.ToString())
                         {
@@ -1307,12 +1308,6 @@ public class LoginManager : SynState
         AchiveState lc = DataManager.Instance.getAchivementState(AchievementType.Login);
         lc.m_target = 1;
 
-        UIMapHeart heart = UIWindowManager.Singleton.GetUIWindow<UIMapHeart>();
-        if (heart != null)
-        {
-            heart.refreshAchiveNum();
-        }
-
         int max = (int)ht["maxHeart"];
         SaveDataInJson.Instance.SetInt("vip", (int)ht["vip"]);
         SaveDataInJson.Instance.SetInt("firstLife", (int)ht["firstLife"]);
@@ -1337,6 +1332,11 @@ public class LoginManager : SynState
         ar.m_target = GlobalVars.CloudCollectNum;
 
         DataManager.Instance.refreshAllAchive(false);
+        UIMapHeart heart = UIWindowManager.Singleton.GetUIWindow<UIMapHeart>();
+        if (heart != null)
+        {
+            heart.refreshAchiveNum();
+        }
 
 
         SaveDataInJson.Instance.SetInt("CollectGoldCloudNum", GlobalVars.CloudCollectNum);
@@ -1735,7 +1735,7 @@ public class LoginManager : SynState
         SaveDataInJson.Instance.SaveFile("ArkEncodingData");
         SaveDataInJson.Instance.SaveFile("ArkEncodingIntArrayData");
 
-        if (result.ReturnedValue.Has("success"))
+        if (((Hashtable)JSON.JsonDecode(result.ReturnedValue.GetString("returnedValue"))).ContainsKey("success"))
         {
             Application.Quit();
         }
@@ -2516,7 +2516,7 @@ public class LoginManager : SynState
                         {
                             m_anonymous = true;
                             m_userName = m_oldName;
-                            PlayerPrefs.SetInt("anonymous", 0);
+                            PlayerPrefs.SetInt("anonymous", 1);
                             SaveDataInJson.Instance.SetString("user_name", m_userName);
                             SaveDataInJson.Instance.SaveFile("ArkEncodingData");
                             PlayerPrefs.Save();

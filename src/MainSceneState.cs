@@ -62,6 +62,7 @@ public class MainSceneState : MonoBehaviour
         UIGameHead tmpGameHead = UIWindowManager.Singleton.CreateWindow<UIGameHead>(UIWindowManager.Anchor.Top, false, true);
         UIDialog tmpDialog = UIWindowManager.Singleton.CreateWindow<UIDialog>(UIWindowManager.Anchor.Bottom, false, true);
         UIWindowManager.Singleton.CreateWindow<UIGameEnd>(false, true);
+        UIWindowManager.Singleton.CreateWindow<UIStageTarget>(false, true);
         UIWindowManager.Singleton.CreateWindow<UIRetry>(false, true);
         UIWindowManager.Singleton.CreateWindow<UIPurchaseNoTarget>(UIWindowManager.Anchor.Bottom, false, true);
         UIWindowManager.Singleton.CreateWindow<UIPurchaseTarget>(UIWindowManager.Anchor.Bottom, false, true);
@@ -303,6 +304,7 @@ public class MainSceneState : MonoBehaviour
     public void EndGame()
     {
         GameRay.Instance.gameObject.SetActive(false);
+        PlayerModel.mInstance.OnExitStage();
 
         // Switch to Map before restoring panels so Update and back key stop routing to the level.
         GlobalVars.CurAppFlow = TAppFlow.Map;

@@ -64,13 +64,13 @@ public class MapController : MonoBehaviour
             m_stageBtns.Add(btn);
         }
         m_impl.FindHead(out m_head);
-        refresh();
         RefreshHeadIcons();
         RefreshPlayerHeadIcon();
         Transform cur = GetStageBtn(GlobalVars.HeadStagePos);
         if (cur != null)
             m_impl.MoveTo(cur.position);
-        m_impl.ShowMap();
+        // The map's windows come from MainSceneState's Start, which runs first.
+        ShowMap();
     }
 
     void Update()
@@ -220,8 +220,9 @@ public class MapController : MonoBehaviour
     public void HideMap()
     {
         m_impl.HideMap();
-        SetWindowVisible<UIMainMenu>(false);
+        // UIMapHeart shows the main menu again as it hides, so it goes first.
         SetWindowVisible<UIMapHeart>(false);
+        SetWindowVisible<UIMainMenu>(false);
         SetWindowVisible<UIStageInfo>(false);
         SetWindowVisible<UIFriendStageInfo>(false);
     }

@@ -234,8 +234,7 @@ public class UIAchivePanel : MonoBehaviour {
 	/// <param name="to">目标点</param>
 	/// <param name="sprite">飞行图标名</param>
 	public void fly(Transform from, Transform to, string sprite){
-		// The names look swapped: the icon is placed at "to" and flies to "from". Playing the moon
-		// sound checks "to" against the coin button.
+		// The icon's home is "to"; it flies there from "from" (m_fromTarget is set in the view).
 		m_flyGold.m_target = from;
 		m_flyGold.transform.position = to.position;
 		m_flyTween.to = m_flyGold.transform.localPosition;

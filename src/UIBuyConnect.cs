@@ -50,6 +50,7 @@ public class UIBuyConnect : MonoBehaviour {
 		m_anchor.SetActive(true);
 		m_tween.ShowEffect();
 		m_onFinish = finish;
+		m_isSuccess = false;
 		m_extra = extra;
 		m_needDiscount = needDiscount;
 		Debug.Log("internet " + Application.internetReachability);

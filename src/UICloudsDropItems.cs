@@ -71,9 +71,8 @@ public class UICloudsDropItems : MonoBehaviour
 
         if (newDay) {    
             UnityEngine.Random.seed= System.DateTime.Now.Second;
-            // Range(1, Count) excludes Count, so the last stored position is never chosen; with 1
-            // entry it always picks index 0.
-            index= UnityEngine.Random.Range(1,vecArray.Count);
+            // Range excludes its max: index runs 1..Count.
+            index= UnityEngine.Random.Range(1,vecArray.Count+1);
        
             m_insTransform.localPosition=vecArray[index-1];    
         }
@@ -111,8 +110,7 @@ public class UICloudsDropItems : MonoBehaviour
 
         if (SaveDataInJson.Instance.HasKeyInt("CollectGoldCloudNum")) {
             GlobalVars.CloudCollectNum = SaveDataInJson.Instance.GetInt("CollectGoldCloudNum");
-            // For gold clouds the count is incremented a second time, then capped at 10.
-            GlobalVars.CloudCollectNum++;
+            // The tap was counted above; the count is capped at 10.
 
             if (GlobalVars.CloudCollectNum >= 10)
                 GlobalVars.CloudCollectNum = 10;

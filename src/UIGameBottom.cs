@@ -19,7 +19,7 @@ public class UIGameBottom : UIWindow
     public UIButton[] m_itemBtn = new UIButton[4];
 
     private UINumWithBg[] m_itemNums = new UINumWithBg[4];
-    private PurchasedItem[] m_items = new PurchasedItem[4];
+    private PurchasedItem[] m_items = new PurchasedItem[] { PurchasedItem.None, PurchasedItem.None, PurchasedItem.ItemInGame_TimeStoper, PurchasedItem.None };
     private GameBottomFTUE m_ftue;
     private UIButton m_debugBtn;
     private UISprite m_jellyAdditiveSprite;

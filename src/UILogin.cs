@@ -93,6 +93,7 @@ public class UILogin : UIWindow {
         // Debug shortcuts are wired only in debug builds; the debug board opens on the third press
         // of DebugBtn.
         if (Debug.isDebugBuild) {
+            m_debugBoard = UIToolkits.FindChild(mUIObject.transform, "DebugBoard").gameObject;
             AddChildComponentMouseClick("ClearBtn", () => {
                 PlayerPrefs.DeleteAll();
                 // Subtracting the whole balance brings gold to zero on top of clearing
@@ -209,18 +210,18 @@ public class UILogin : UIWindow {
     }
 
     /// <summary>
-    /// Shows at most one popup per call and stores it in m_popWindow; OnUpdate calls again with
-    /// false once it hides, so the chain goes expiry notice, then update prompt, then server
+    /// Shows at most one popup per call and stores it in m_popWindow; OnUpdate calls again
+    /// once it hides, so the chain goes expiry notice, then update prompt, then server
     /// notice.
     /// </summary>
     public void CheckPopup(bool bFirstLogin) {
         if (bFirstLogin) {
             // The six-heart perk ends once its stored date has passed; the cap drops back to 5 and
             // the notice returns early so nothing else pops on top.
-            if (SaveDataInJson.Instance.GetInt("MaxHeartCount") == 6 && SaveDataInJson.Instance.HasKeyInt("6HeartTill")) {
+            if (SaveDataInJson.Instance.GetInt("maxHeart") == 6 && SaveDataInJson.Instance.HasKeyInt("6HeartTill")) {
                 DateTime tDate = Convert.ToDateTime(SaveDataInJson.Instance.GetString("6HeartTill"));
                 if (tDate < DateTime.Now) {
-                    SaveDataInJson.Instance.SetInt("MaxHeartCount", 5);
+                    SaveDataInJson.Instance.SetInt("maxHeart", 5);
                     m_popWindow = UIWindowManager.Singleton.GetUIWindow<UIMessageBox>();
                     UIWindowManager.Singleton.GetUIWindow<UIMessageBox>().SetString(Localization.Get("Heart6Expired"));
                     UIWindowManager.Singleton.GetUIWindow<UIMessageBox>().ShowWindow();
@@ -407,8 +408,8 @@ public class UILogin : UIWindow {
         // Waits until the current popup is hidden before checking for the next one.
         if (m_popWindow != null && m_popWindow.uiWindowState == UIWindow.UIWindowState.Hided) {
             // 等待心跳窗口关闭后才看是否要弹出新版本通知
-            this.CheckPopup(false);
             this.m_popWindow = null;
+            this.CheckPopup(true);
         }
 
 

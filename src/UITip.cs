@@ -50,14 +50,13 @@ public class UITip : MonoBehaviour
     {
         m_tipAnchor.SetActive(true);
         m_tipText.text = text;
-        StartCoroutine(startToHide());
+        StopCoroutine("startToHide");
+        StartCoroutine("startToHide");
     }
 
     public void hide()
     {
-        // This passes a new iterator, not the one StartCoroutine got, so a running startToHide
-        // timer may keep going and hide a newer tip early.
-        StopCoroutine(startToHide());
+        StopCoroutine("startToHide");
         m_tipAnchor.SetActive(false);
     }
 

@@ -130,6 +130,7 @@ public class UIUnlockSearch : MonoBehaviour
     {
         GlobalVars.m_unlockData.m_useage = UnlockUseage.item;
         GlobalVars.m_unlockData.m_unlockItemNum = m_num;
+        SaveDataInJson.Instance.SetString("lastSearchTime", System.DateTime.Now.ToString());
         GlobalVars.CurStageData = StageData.CreateStageData();
         // The unlock stage data is loaded with m_num + 1, while the unlock data keeps m_num
         // itself.

@@ -40,4 +40,12 @@ public class UIUnlockStage : MonoBehaviour
         m_isShow = false;
         m_anchor.SetActive(false);
     }
+
+    // The search button (wired in the view): the search panel takes this panel's place, with the
+    // help found by the searches so far.
+    public void onClickSearch()
+    {
+        onClose();
+        m_searchPanel.show(GlobalVars.m_unlockData.m_unlockItemNum);
+    }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the KTPlay SDK (game community, sign-in and friends). The service cannot be reached:
 // nobody is logged in, the login view answers a failed login and the friend list answers an error.
-// A test may log a user in with KTAccountManager.SetLoggedInUser.
+// A test may log a user in with KTAccountManager.SetLoggedInUser and give that user's friends with
+// KTFriendship.SetFriendList.
 // Messages to handlers are JSON text: {"event":"<event name>","error":"<text>"}.
 using System;
 using System.Collections;
@@ -65,10 +66,11 @@ public static class KTAccountManager
 {
     static KTUser s_user;
 
-    // Stand-in only: logs a user in (null logs out).
+    // Stand-in only: logs a user in (null logs out); the user's friend list is not known yet.
     public static void SetLoggedInUser(KTUser user)
     {
         s_user = user;
+        KTFriendship.SetFriendList(null);
     }
 
     public static bool IsLoggedIn() { return s_user != null; }
@@ -102,9 +104,17 @@ public static class KTAccountManager
 
 public static class KTFriendship
 {
+    static ArrayList s_friends;
+
+    // Stand-in only: the logged-in user's friends (KTUser items); null: the list cannot be fetched.
+    public static void SetFriendList(ArrayList friends)
+    {
+        s_friends = friends;
+    }
+
     public static void FriendList(MonoBehaviour obj, Action<string> callback)
     {
-        callback(KTPlay.Message("ERROR"));
+        callback(KTPlay.Message(KTAccountManager.IsLoggedIn() && s_friends != null ? "FRIEND_LIST" : "ERROR"));
     }
 
     public class KTFriendShipCallbackParams
@@ -117,6 +127,8 @@ public static class KTFriendship
         public KTFriendShipCallbackParams(string param)
         {
             friendshipEventResult = KTPlay.EventOf<KTFriendshipEvent>(param);
+            if (friendshipEventResult == KTFriendshipEvent.FRIEND_LIST)
+                friendList = new ArrayList(s_friends);
         }
     }
 }

@@ -72,11 +72,37 @@ namespace UnityEngine
         public Transform transform { get { return collider == null ? null : collider.transform; } }
     }
 
-    // no colliders are ever hit
+    // a ray hits the nearest enabled collider of an active object; a collider is its object's unit box
     public static class Physics
     {
-        public static bool Raycast(Ray ray, out RaycastHit hit, float distance) { hit = new RaycastHit(); return false; }
-        public static bool Raycast(Ray ray, out RaycastHit hit) { hit = new RaycastHit(); return false; }
+        public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray, out hit, float.MaxValue); }
+        public static bool Raycast(Ray ray, out RaycastHit hit, float distance)
+        {
+            hit = new RaycastHit();
+            foreach (GameObject go in Engine.Objects())
+                foreach (Collider c in go.GetComponents<Collider>())
+                {
+                    if (!c.enabled || !go.activeInHierarchy) continue;
+                    Vector3 o = go.transform.InverseTransformPoint(ray.origin);
+                    Vector3 d = go.transform.InverseTransformPoint(ray.origin + ray.direction) - o;
+                    float near = 0, far = distance;
+                    if (Slab(o.x, d.x, ref near, ref far) && Slab(o.y, d.y, ref near, ref far) && Slab(o.z, d.z, ref near, ref far))
+                    {
+                        hit.collider = c;
+                        distance = near;
+                    }
+                }
+            return hit.collider != null;
+        }
+        // narrows [near, far] to where the ray is within -0.5..0.5 on one axis
+        static bool Slab(float o, float d, ref float near, ref float far)
+        {
+            if (d == 0) return o >= -0.5f && o <= 0.5f;
+            float a = (-0.5f - o) / d, b = (0.5f - o) / d;
+            near = Mathf.Max(near, Mathf.Min(a, b));
+            far = Mathf.Min(far, Mathf.Max(a, b));
+            return near <= far;
+        }
     }
 
     public class Collider : Component

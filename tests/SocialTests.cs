@@ -1,0 +1,362 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using JsonOrg;
+using KiiCorp.Cloud.Storage;
+using UnityEngine;
+using Xunit;
+
+// Issue 10: social platform, friends, hearts and keys between friends. The KTPlay stand-in plays
+// the signed-in user and friend list; Kii handlers play the server.
+public class SocialTests
+{
+    List<string> m_sent = new List<string>();
+    int m_iconStage = 0;
+    bool m_loginResult;
+
+    public SocialTests()
+    {
+        TestWorld.Fresh();
+        Engine.LevelLoaded = Scenes.Build;
+        // The launch scene's debug switches (CheatManager on "cheat"), kept with the launcher.
+        new GameObject("cheat").AddComponent<CheatManager>().transform.parent = Program.CreateGlobalObject().transform;
+        Engine.RunFrames(60);
+    }
+
+    static KTUser User(int id)
+    {
+        KTUser u = new KTUser();
+        u.userId = id.ToString();
+        u.nickname = "n" + id;
+        u.headerUrl = "http://avatar.example/" + id;
+        return u;
+    }
+
+    static JsonObject J(string json)
+    {
+        return new JsonObject(json.Replace('\'', '"'));
+    }
+
+    // Friend k (k = 1, 2, 3) has reached level 5, 9, 2 (others 4) and stands one stage lower or on
+    // m_iconStage; on stage 2 friends 1..3 scored 300, 900 and 100. The player has 500 there.
+    void Server()
+    {
+        Kii.SetServerCodeHandler("sync_user_new", delegate(JsonObject a)
+        {
+            string now = LoginManager.dateToTimeStamp(DateTime.UtcNow).ToString();
+            string r = "{'id':" + a.GetInt("id") + ",'action':'" + a.GetString("action") + "','device':'" + GlobalVars.GetDeviceID() +
+                "','time':'" + now + "','heartTime':'" + now + "','exists':true,'maxHeart':5,'level':3,'cLevel':3,'ftue':1,'heart':2," +
+                "'items':'0','scores':'10|500','stars':'1|2','fails':'0|0','skill':'0|0|0|0|0|0|0|0|0|0|0|0|0','slot':'0|0|0'";
+            foreach (string k in "vip firstLife firstRevive buyPack firstCharge gold cloudNum moon unlockLevel unlockLevelInGame unlockStage skillFtue skillFtue1 ward".Split(' '))
+                r += ",'" + k + "':0";
+            for (int i = 0; i < 10; i++)
+                r += ",'archive" + i + "':0";
+            return J(r + "}");
+        });
+        Kii.SetServerCodeHandler("get_friends", delegate(JsonObject a)
+        {
+            JsonArray ids = a.GetJsonArray("ids");
+            string list = "";
+            for (int i = 0; i < ids.Length(); i++)
+            {
+                int k = int.Parse(ids.GetString(i).Substring(6));
+                int level = k <= 3 ? new int[] { 5, 9, 2 }[k - 1] : 4;
+                list += ",{'id':'ktplay" + k + "','level':" + level + ",'cLevel':" + (m_iconStage > 0 ? m_iconStage : level - 1) + "}";
+            }
+            return J("{'list':[" + list.Substring(1) + "]}");
+        });
+        Kii.SetServerCodeHandler("get_friend_level", delegate(JsonObject a)
+        {
+            m_sent.Add("level " + a.GetString("users") + " " + a.GetInt("stage"));
+            string list = "";
+            for (int k = 1; k <= 3; k++)
+                list += ",{'user':'ktplay" + k + "','score':" + new int[] { 300, 900, 100 }[k - 1] + ",'star':1,'level':" + a.GetInt("stage") + "}";
+            return J("{'list':[" + list.Substring(1) + "]}");
+        });
+        Kii.SetServerCodeHandler("send_request", delegate(JsonObject a)
+        {
+            m_sent.Add(a.GetString("request_type") + " " + a.GetString("to"));
+            return J("{'result':'" + a.GetString("to") + "'}");
+        });
+    }
+
+    // KTPlay user 42 with friends 1..count (-1: the list fails); the map's gold cloud moved today.
+    void Ready(int count)
+    {
+        Server();
+        KTAccountManager.SetLoggedInUser(User(42));
+        ArrayList friends = new ArrayList();
+        for (int i = 1; i <= count; i++)
+            friends.Add(User(i));
+        KTFriendship.SetFriendList(count < 0 ? null : friends);
+        SaveDataInJson.Instance.SetString("EveryDayGoldCloud", DateTime.UtcNow.ToString());
+    }
+
+    // The player logs in from the login screen (UILogin's social button).
+    void LogIn()
+    {
+        LoginManager.Instance.manuLogin(string.Empty, delegate(bool ok) { m_loginResult = ok; }, true);
+    }
+
+    // Play from the login screen to the map.
+    static void Map()
+    {
+        GlobalVars.AvailabeStageCount = 3;
+        UIWindowManager.Singleton.GetUIWindow<UILogin>().OnPlayBtnClick();
+        Engine.RunFrames(90);
+    }
+
+    static string Text(Transform row, string child)
+    {
+        return row.Find(child).GetComponent<UILabel>().text;
+    }
+
+    [Fact]
+    public void SocialPlatformLogsInOnlyWhenTheServiceHasAUser()
+    {
+        SocialManager sm = SocialManager.Instance;
+        Assert.True(sm.IsPlateform(SocialPlatformEnum.KTPlay));
+        SocialPlatform kt = sm.CurrentPlatform;
+        int calls = 0;
+        kt.Login(delegate { calls++; });
+        kt.ShowSocialUI();
+        Assert.Equal(0, calls);
+        Assert.False(kt.IsLogin);
+        Assert.Equal("", kt.UserId + kt.UserName);
+
+        KTAccountManager.SetLoggedInUser(User(42));
+        kt.Login(delegate { calls++; });
+        Assert.Equal(1, calls);
+        Assert.Equal("ktplay42 n42", kt.UserId + " " + kt.UserName);
+        // The avatar: one fetch for both callers; the network is unreachable, so no picture.
+        SocialUser me = new SocialUser();
+        me.Id = kt.UserId;
+        for (int i = 0; i < 2; i++)
+            me.attachIcon(delegate(Texture2D t) { calls += t == null ? 10 : 100; });
+        Engine.RunFrames(3);
+        Assert.Equal(21, calls);
+        kt.Logout(null);
+        Assert.False(kt.IsLogin);
+
+        // Facebook, once chosen, is the saved platform; nobody is logged in there.
+        sm.ChangePlatform(SocialPlatformEnum.Facebook);
+        sm.CurrentPlatform.Login(delegate { calls++; });
+        Assert.Equal(22, calls);
+        Assert.False(sm.CurrentPlatform.IsLogin);
+        SocialManager.Instance = null;
+        new SocialManager().LoadLatestConnectPlatform();
+        Assert.Equal("Facebook", SocialManager.Instance.CurrentPlatform.GetSocialName());
+    }
+
+    [Fact]
+    public void FriendsProgressFillsFromTheServer()
+    {
+        Ready(3);
+        LogIn();
+        Assert.True(m_loginResult);
+        Assert.True(LoginManager.Instance.IsFullLogin);
+        Assert.Equal(new[] { "ktplay1", "ktplay2", "ktplay3" }, new List<string>(LoginManager.Instance.SocialFriends.Keys).ToArray());
+        List<FriendData> kii = LoginManager.Instance.m_kiiFriends;
+        Assert.Equal("ktplay2 9 8 ktplay3 2 1", kii[0].m_userId + " " + kii[0].m_totalLevel + " " + kii[0].m_currentLevel + " " +
+            kii[2].m_userId + " " + kii[2].m_totalLevel + " " + kii[2].m_currentLevel);
+    }
+
+    [Fact]
+    public void FriendListThatFailsToLoadEndsTheLogin()
+    {
+        // KTPlay cannot give the list: the login fails with no friends.
+        Ready(-1);
+        LogIn();
+        Assert.False(m_loginResult);
+        Assert.Empty(LoginManager.Instance.SocialFriends);
+        // Again with the list, but get_friends unreachable.
+        KTFriendship.SetFriendList(new ArrayList { User(1) });
+        Kii.SetServerCodeHandler("get_friends", null);
+        m_loginResult = true;
+        LogIn();
+        Assert.False(m_loginResult);
+        Assert.Equal("get friend fail", LoginManager.Instance.Error);
+        Assert.False(LoginManager.Instance.IsFullLogin);
+        Assert.Single(LoginManager.Instance.SocialFriends);
+    }
+
+    [Fact]
+    public void StageFriendScoresListFriendsAndPlayerByScore()
+    {
+        Map();
+        Ready(3);
+        // As UIUnlockSearch opens it; not logged in yet, the player logs in from here.
+        GlobalVars.CurStageNum = 2;
+        UIFriendStageInfo win = UIWindowManager.Singleton.GetUIWindow<UIFriendStageInfo>();
+        win.mCurrentStage = 2;
+        win.ShowWindow();
+        win.GetChildComponent<UIButton>("LoginBtn").OnClick();
+        Assert.False(win.Visible);
+        Assert.True(LoginManager.Instance.IsFullLogin);
+        win.ShowWindow();
+        Engine.RunFrames(2);
+        Assert.Equal("level [\"ktplay2\",\"ktplay1\",\"ktplay3\"] 1", m_sent[m_sent.Count - 1]);
+        Transform grid = win.GetChildComponent<UIGrid>("grid").transform;
+        string rows = "";
+        for (int i = 0; i < grid.childCount; i++)
+        {
+            Transform row = grid.GetChild(i);
+            rows += Text(row, "index_number") + Text(row, "name") + Text(row, "score_number") + (row.Find("status_btn").gameObject.activeSelf ? "+ " : " ");
+        }
+        Assert.Equal("1n2900+ 2n42500 3n1300+ 4n3100+ ", rows);
+        Assert.False(win.GetChildComponent<UIButton>("LoginBtn").gameObject.activeSelf);
+
+        // MeBtn scrolls the list to the player's row.
+        UIScrollView list = win.GetChildComponent<UIScrollView>("list");
+        win.GetChildComponent<UIButton>("MeBtn").OnClick();
+        Assert.Equal(-grid.GetChild(1).localPosition + new Vector3(0, -140, 0), list.transform.localPosition);
+
+        // A heart for friend 1: the request goes out, once a day.
+        Transform first = grid.GetChild(2);
+        first.Find("status_btn").GetComponent<UIButton>().OnClick();
+        Assert.Equal("giveheart ktplay1", m_sent[m_sent.Count - 1]);
+        Assert.False(first.Find("status_btn").gameObject.activeSelf);
+        Assert.False(LoginManager.Instance.canGiveToFriend(LoginManager.Instance.getFriendByID("ktplay1")));
+    }
+
+    static UIFriendCell Cell(SocialUser user)
+    {
+        GameObject go = new GameObject("cell");
+        go.SetActive(false);
+        UIFriendCell cell = go.AddComponent<UIFriendCell>();
+        cell.m_bg = go.AddComponent<UISprite>();
+        cell.m_icon = go.AddComponent<UITexture>();
+        cell.m_name = go.AddComponent<UILabel>();
+        cell.m_button = go.AddComponent<UIButton>();
+        cell.m_checkObj = new GameObject("check");
+        go.SetActive(true);
+        cell.setup(user, AskFrinedType.heart);
+        return cell;
+    }
+
+    [Fact]
+    public void AskingAndGivingIsOncePerFriendAndDay()
+    {
+        Ready(3);
+        LogIn();
+        LoginManager lm = LoginManager.Instance;
+        SocialUser f1 = lm.getFriendByID("ktplay1"), f2 = lm.getFriendByID("ktplay2"), f3 = lm.getFriendByID("ktplay3");
+        lm.checkDay();
+        GlobalVars.CurStageNum = 3;
+        lm.askForHeart(new List<SocialUser> { f1, f2 });
+        lm.askForKey(new List<SocialUser> { f1 });
+        lm.giveHeart(f3);
+        lm.giveKey(f2, "3");
+        Assert.Equal(new[] { "askheart ktplay1,ktplay2", "askKey_3 ktplay1", "giveheart ktplay3", "giveKey_3 ktplay2" }, m_sent.ToArray());
+        lm.checkDay();
+        // The ask list's cells: a friend asked today is greyed and cannot be picked.
+        UIFriendCell asked = Cell(f1), open = Cell(f3);
+        asked.m_button.OnClick();
+        open.m_button.OnClick();
+        Assert.Equal("MailBoard_b MailBoard_a", asked.m_bg.spriteName + " " + open.m_bg.spriteName);
+        Assert.True(open.m_checkObj.activeSelf && !asked.m_checked);
+        Assert.False(lm.canAskForHeart(f1) || lm.canAskForHeart(f2) || lm.canAskForKey(f1) || lm.canGiveToFriend(f3));
+        Assert.True(lm.canAskForHeart(f3) && lm.canAskForKey(f2) && lm.canGiveToFriend(f1));
+        // Next day everything is open again.
+        SaveDataInJson.Instance.SetString("lastDayTime", DateTime.UtcNow.AddDays(-1).ToString());
+        lm.checkDay();
+        Assert.True(lm.canAskForHeart(f1) && lm.canAskForKey(f1) && lm.canGiveToFriend(f3));
+    }
+
+    [Fact]
+    public void InboxTurnsFriendsHeartsIntoHearts()
+    {
+        Ready(3);
+        LogIn();
+        string[] inbox = { "ktplay1 giveheart", "ktplay2 askheart", "ktplay1 giveheart", "ktplay3 askKey_3", "ktplay2 giveKey_3", "ktplay2 giveKey_9", "ktplay3 spam" };
+        Kii.SetServerCodeHandler("get_request_list", delegate(JsonObject a)
+        {
+            string list = "";
+            for (int i = 0; i < inbox.Length; i++)
+                list += ",{'fromuser':'" + inbox[i].Split(' ')[0] + "','request_id':'r" + (i + 1) + "','type':'" + inbox[i].Split(' ')[1] + "'}";
+            return J("{'time':'0','list':[" + list.Substring(1) + "]}");
+        });
+        Kii.SetServerCodeHandler("delete_request", delegate(JsonObject a) { m_sent.Add("delete " + a.GetString("request_id")); return J("{}"); });
+        Map();
+        // The map's heart bar fetches the requests once: doubles and stale or unknown ones are deleted.
+        UIMapHeart bar = UIWindowManager.Singleton.GetUIWindow<UIMapHeart>();
+        LoginManager lm = LoginManager.Instance;
+        Assert.Equal("2", bar.GetChildComponent<UILabel>("mailnum").text);
+        Assert.Equal(new[] { "delete r3", "delete r6", "delete r7" }, m_sent.FindAll(x => x.StartsWith("delete")).ToArray());
+        Assert.Equal("r1 r2 r4 r5", lm.ReceiveHeart["ktplay1"].m_requestId + " " + lm.AskHeartRequst["ktplay2"].m_requestId + " " +
+            lm.AskKeyRequest["ktplay3askKey_3"].m_requestId + " " + lm.GiveKeyRequest["ktplay2"].m_requestId);
+
+        // Accept: friend 1's heart is taken, friend 2 gets one back, and both requests go.
+        m_sent.Clear();
+        int hearts = GlobalVars.HeartCount;
+        bar.GetChildComponent<UIButton>("mailBtn").OnClick();
+        bar.GetChildComponent<UIButton>("AcceptBtn").OnClick();
+        Assert.Equal(hearts + 1, GlobalVars.HeartCount);
+        Assert.Equal(new[] { "delete r1", "giveheart ktplay2", "delete r2" }, m_sent.ToArray());
+        Assert.Empty(lm.ReceiveHeart);
+        Assert.Empty(lm.AskHeartRequst);
+        Assert.Equal("0", bar.GetChildComponent<UILabel>("mailnum").text);
+    }
+
+    [Fact]
+    public void FriendIconsStackOnTheirStageAndFanOut()
+    {
+        m_iconStage = 2;
+        Ready(9);
+        LogIn();
+        Map();
+        Transform list = GameObject.Find("Friendlist").transform;
+        Assert.Equal("Stage2", list.parent.name);
+        // Seven icons and a "more" icon; only the first takes taps.
+        Assert.Equal(8, list.childCount);
+        Assert.Equal("FirstFriendIcon3D0", list.GetChild(0).GetChild(0).name);
+        Assert.NotNull(list.GetChild(0).GetChild(0).GetComponent<BoxCollider>());
+        Assert.Equal(new Vector3(0.9f, 0.9f, 1.5f), list.GetChild(3).localPosition);
+        // No avatar could be fetched: the icons leave the loading state.
+        Assert.True(list.GetChild(1).Find("Icon").gameObject.activeSelf);
+        Assert.False(list.GetChild(1).Find("loading").gameObject.activeSelf);
+
+        UIFriendIconList3DModule icons = list.GetComponent<UIFriendIconList3DModule>();
+        icons.OnClickFirstHead();
+        Engine.RunFrames(90);
+        Assert.Equal(new Vector3(13f, 0f, 1.5f), list.GetChild(3).localPosition);
+        Assert.Equal(new Vector3(0f, 13f, 2f), list.GetChild(4).localPosition);
+        icons.OnClickFirstHead();
+        Engine.RunFrames(90);
+        Assert.Equal(new Vector3(0.9f, 0.9f, 1.5f), list.GetChild(3).localPosition);
+    }
+
+    [Fact]
+    public void DebugToolsSimulateLoginAndShowTheLog()
+    {
+        KTAccountManager.SetLoggedInUser(User(42));
+        SocialManager.Instance.CurrentPlatform.Login(null);
+        UIKTPlaySimulator sim = UIWindowManager.Singleton.CreateWindow<UIKTPlaySimulator>(false, true);
+        UILabel status = sim.GetChildComponent<UILabel>("MessageLabel");
+        int closed = 0;
+        sim.SetFuns(delegate { closed++; });
+        sim.ShowWindow();
+        Assert.Equal("status:Login as n42", status.text);
+        sim.GetChildComponent<UIButton>("Login3Btn").OnClick();
+        Assert.Equal("False ktplayeditor3", sim.IsShow + " " + SocialManager.Instance.CurrentPlatform.UserId);
+        sim.ShowWindow();
+        Assert.Equal("status:Login as editor3", status.text);
+        sim.GetChildComponent<UIButton>("CancelBtn").OnClick();
+        Assert.Equal(1, closed);
+        KTAccountManager.SetLoggedInUser(null);
+        SaveDataInJson.Instance.SetString("user_name", "ktplay42");
+        sim.ShowWindow();
+        Assert.Equal("status:Not login. \nolder user:ktplay42", status.text);
+
+        // The log window collects log lines (and their stack, empty here) only while shown.
+        new GameObject("info").AddComponent<KTInfoWindow>();
+        Engine.Step();
+        Debug.Log("hidden");
+        KTInfoWindow.SetVisible(true);
+        Engine.Step();
+        Debug.Log("shown");
+        // The text the window draws.
+        string info = (string)typeof(KTInfoWindow).GetField("s_info", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+        Assert.Equal("\nshown\nThe info display here!", info);
+    }
+}
