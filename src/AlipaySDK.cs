@@ -1,26 +1,6 @@
-using UnityEngine;
-
 /// <summary>
-/// The Alipay channel build. It is on when its behaviour sits on an enabled launcher object.
+/// The Alipay channel build.
 /// </summary>
-public class AlipaySDK : MonoBehaviour
+public class AlipaySDK : ChannelPlugin<AlipaySDK>
 {
-    public static AlipaySDK Singleton = null;
-
-    void Awake()
-    {
-        if (Singleton == null)
-            Singleton = this;
-    }
-
-    void OnDestroy()
-    {
-        if (Singleton == this)
-            Singleton = null;
-    }
-
-    public static bool IsEnable()
-    {
-        return Singleton != null && Singleton.enabled;
-    }
 }

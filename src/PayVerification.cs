@@ -1,29 +1,10 @@
 using UnityEngine;
 
 /// <summary>
-/// The Android pay channel with server-side order checks. It is on when its behaviour sits on an
-/// enabled launcher object.
+/// The Android pay channel with server-side order checks.
 /// </summary>
-public class PayVerification : MonoBehaviour
+public class PayVerification : ChannelPlugin<PayVerification>
 {
-    public static PayVerification Singleton = null;
-
-    void Awake()
-    {
-        if (Singleton == null)
-            Singleton = this;
-    }
-
-    void OnDestroy()
-    {
-        if (Singleton == this)
-            Singleton = null;
-    }
-
-    public static bool IsEnable()
-    {
-        return Singleton != null && Singleton.enabled;
-    }
 
     /// <summary>
     /// Asks the channel to resend orders that were paid but not delivered. What comes back is

@@ -1,4 +1,5 @@
 using UnityEngine;
+using ZalsaRix.Config;
 
 [System.Serializable]
 public class BuyState{

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using SmartLocalization;
+using ZalsaRix.Config;
 
 public class UIGameBottom : UIWindow
 {

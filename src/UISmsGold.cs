@@ -1,4 +1,5 @@
 using UnityEngine;
+using ZalsaRix.Config;
 
 /// <summary>
 /// Offers an SMS coin pack when the player is short of coins for an item. The pack is paid through

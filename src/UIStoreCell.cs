@@ -1,4 +1,5 @@
 using UnityEngine;
+using ZalsaRix.Config;
 
 /// <summary>
 /// One gold pack of the store. Buying goes through the pay SDK (by SMS in the SMS list, else by its

@@ -1,4 +1,5 @@
 using UnityEngine;
+using ZalsaRix.Config;
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;

@@ -175,16 +175,17 @@ public class MapPanelTests
         GameObject go = Panel("UIAchivePanel");
         Engine.RunFrames(1);
         UIAchivePanel panel = UIAchivePanel.Instance;
-        // Offline, the list shows its loading state while the login runs; the failure (which the
-        // stand-in answers at once, before that) offers a retry.
+        // Offline, the list shows its loading state while the login runs; the failure, a frame
+        // later, offers a retry.
         Click(heart, "ArchivementBtn");
         Assert.True(panel.IsShow);
         Assert.True(panel.m_loading.activeSelf);
         Assert.False(panel.m_list.activeSelf);
-        heart.onShowArchivement(false);
+        Engine.Step();
         Assert.True(panel.m_failAnchor.activeSelf);
         Kii.SetServerCodeHandler("sync_user_new", SyncReply);
         Click(go, "Anchor/FailAnchor/RetryBtn");
+        Engine.Step();
         Assert.True(LoginManager.Instance.IsKiiLogin);
         Assert.True(panel.m_list.activeSelf);
         Assert.False(panel.m_loading.activeSelf);
@@ -207,6 +208,7 @@ public class MapPanelTests
         Transform store = heart.GetChildComponent<Transform>("StoreBtn");
         store.position = new Vector3(300, 200, 0);
         Click(cells[0].gameObject, "GetBtn");
+        Engine.Step();
         Assert.Equal(3, asked.GetInt("archive"));
         Assert.Equal(1, asked.GetInt("level"));
         Assert.True(waiting);
@@ -223,6 +225,7 @@ public class MapPanelTests
         // An error reply: the message tells of it and the achievement stays ready.
         Kii.SetServerCodeHandler("update_archive_new", q => new JsonObject("{\"err\":\"busy\"}"));
         Click(cells[0].gameObject, "GetBtn");
+        Engine.Step();
         Assert.True(Win<UIMessageBox>().Visible);
         Assert.False(Win<UIWait>().Visible);
         Assert.Equal(AchiveState.Ready, DataManager.Instance.getAchivementState(AchievementType.CloudChaser).m_state);

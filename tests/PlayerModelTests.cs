@@ -153,6 +153,7 @@ public class PlayerModelTests
         Kii.SetServerCodeHandler("buy_heart", arg => new JsonObject().Put("maxHeart", 5).Put("time", "0").Put("gold", 100).Put("heart", 5));
         bool bought = false;
         LoginManager.Instance.buyHeart(ok => bought = ok, false);
+        Engine.Step();
         Assert.True(bought);
         Assert.Equal("-4,8", PlayerPrefs.GetString("LMNEFx"));
         Assert.Equal(1, PlayerPrefs.GetInt("ValidBuyCount"));

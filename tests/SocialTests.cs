@@ -1,13 +1,14 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
 using JsonOrg;
 using KiiCorp.Cloud.Storage;
 using UnityEngine;
 using Xunit;
 
 // Issue 10: social platform, friends, hearts and keys between friends. The KTPlay stand-in plays
-// the signed-in user and friend list; Kii handlers play the server.
+// the user and friend list; Kii handlers play the server, which answers on a later frame.
 public class SocialTests
 {
     List<string> m_sent = new List<string>();
@@ -18,8 +19,7 @@ public class SocialTests
     {
         TestWorld.Fresh();
         Engine.LevelLoaded = Scenes.Build;
-        // The launch scene's debug switches (CheatManager on "cheat"), kept with the launcher.
-        new GameObject("cheat").AddComponent<CheatManager>().transform.parent = Program.CreateGlobalObject().transform;
+        Program.CreateGlobalObject();
         Engine.RunFrames(60);
     }
 
@@ -32,10 +32,9 @@ public class SocialTests
         return u;
     }
 
-    static JsonObject J(string json)
-    {
-        return new JsonObject(json.Replace('\'', '"'));
-    }
+    static JsonObject J(string json) { return new JsonObject(json.Replace('\'', '"')); }
+
+    static LoginManager LM { get { return LoginManager.Instance; } }
 
     // Friend k (k = 1, 2, 3) has reached level 5, 9, 2 (others 4) and stands one stage lower or on
     // m_iconStage; on stage 2 friends 1..3 scored 300, 900 and 100. The player has 500 there.
@@ -95,7 +94,8 @@ public class SocialTests
     // The player logs in from the login screen (UILogin's social button).
     void LogIn()
     {
-        LoginManager.Instance.manuLogin(string.Empty, delegate(bool ok) { m_loginResult = ok; }, true);
+        LM.manuLogin(string.Empty, delegate(bool ok) { m_loginResult = ok; }, true);
+        Engine.RunFrames(10);
     }
 
     // Play from the login screen to the map.
@@ -106,10 +106,8 @@ public class SocialTests
         Engine.RunFrames(90);
     }
 
-    static string Text(Transform row, string child)
-    {
-        return row.Find(child).GetComponent<UILabel>().text;
-    }
+    static string Text(Transform row, string child) { return row.Find(child).GetComponent<UILabel>().text; }
+    static bool Shown(Transform row, string child) { return row.Find(child).gameObject.activeSelf; }
 
     [Fact]
     public void SocialPlatformLogsInOnlyWhenTheServiceHasAUser()
@@ -153,10 +151,9 @@ public class SocialTests
     {
         Ready(3);
         LogIn();
-        Assert.True(m_loginResult);
-        Assert.True(LoginManager.Instance.IsFullLogin);
-        Assert.Equal(new[] { "ktplay1", "ktplay2", "ktplay3" }, new List<string>(LoginManager.Instance.SocialFriends.Keys).ToArray());
-        List<FriendData> kii = LoginManager.Instance.m_kiiFriends;
+        Assert.True(m_loginResult && LM.IsFullLogin);
+        Assert.Equal(new[] { "ktplay1", "ktplay2", "ktplay3" }, new List<string>(LM.SocialFriends.Keys).ToArray());
+        List<FriendData> kii = LM.m_kiiFriends;
         Assert.Equal("ktplay2 9 8 ktplay3 2 1", kii[0].m_userId + " " + kii[0].m_totalLevel + " " + kii[0].m_currentLevel + " " +
             kii[2].m_userId + " " + kii[2].m_totalLevel + " " + kii[2].m_currentLevel);
     }
@@ -168,16 +165,15 @@ public class SocialTests
         Ready(-1);
         LogIn();
         Assert.False(m_loginResult);
-        Assert.Empty(LoginManager.Instance.SocialFriends);
+        Assert.Empty(LM.SocialFriends);
         // Again with the list, but get_friends unreachable.
         KTFriendship.SetFriendList(new ArrayList { User(1) });
         Kii.SetServerCodeHandler("get_friends", null);
         m_loginResult = true;
         LogIn();
-        Assert.False(m_loginResult);
-        Assert.Equal("get friend fail", LoginManager.Instance.Error);
-        Assert.False(LoginManager.Instance.IsFullLogin);
-        Assert.Single(LoginManager.Instance.SocialFriends);
+        Assert.False(m_loginResult || LM.IsFullLogin);
+        Assert.Equal("get friend fail", LM.Error);
+        Assert.Single(LM.SocialFriends);
     }
 
     [Fact]
@@ -191,8 +187,9 @@ public class SocialTests
         win.mCurrentStage = 2;
         win.ShowWindow();
         win.GetChildComponent<UIButton>("LoginBtn").OnClick();
+        Engine.RunFrames(10);
         Assert.False(win.Visible);
-        Assert.True(LoginManager.Instance.IsFullLogin);
+        Assert.True(LM.IsFullLogin);
         win.ShowWindow();
         Engine.RunFrames(2);
         Assert.Equal("level [\"ktplay2\",\"ktplay1\",\"ktplay3\"] 1", m_sent[m_sent.Count - 1]);
@@ -201,7 +198,7 @@ public class SocialTests
         for (int i = 0; i < grid.childCount; i++)
         {
             Transform row = grid.GetChild(i);
-            rows += Text(row, "index_number") + Text(row, "name") + Text(row, "score_number") + (row.Find("status_btn").gameObject.activeSelf ? "+ " : " ");
+            rows += Text(row, "index_number") + Text(row, "name") + Text(row, "score_number") + (Shown(row, "status_btn") ? "+ " : " ");
         }
         Assert.Equal("1n2900+ 2n42500 3n1300+ 4n3100+ ", rows);
         Assert.False(win.GetChildComponent<UIButton>("LoginBtn").gameObject.activeSelf);
@@ -211,12 +208,13 @@ public class SocialTests
         win.GetChildComponent<UIButton>("MeBtn").OnClick();
         Assert.Equal(-grid.GetChild(1).localPosition + new Vector3(0, -140, 0), list.transform.localPosition);
 
-        // A heart for friend 1: the request goes out, once a day.
+        // A heart for friend 1: the request goes out, once a day; once answered the row shows it given.
         Transform first = grid.GetChild(2);
         first.Find("status_btn").GetComponent<UIButton>().OnClick();
+        Engine.Step();
         Assert.Equal("giveheart ktplay1", m_sent[m_sent.Count - 1]);
-        Assert.False(first.Find("status_btn").gameObject.activeSelf);
-        Assert.False(LoginManager.Instance.canGiveToFriend(LoginManager.Instance.getFriendByID("ktplay1")));
+        Assert.True(Shown(first, "already_give") && !Shown(first, "status_btn"));
+        Assert.False(LM.canGiveToFriend(LM.getFriendByID("ktplay1")));
     }
 
     static UIFriendCell Cell(SocialUser user)
@@ -239,28 +237,38 @@ public class SocialTests
     {
         Ready(3);
         LogIn();
-        LoginManager lm = LoginManager.Instance;
-        SocialUser f1 = lm.getFriendByID("ktplay1"), f2 = lm.getFriendByID("ktplay2"), f3 = lm.getFriendByID("ktplay3");
-        lm.checkDay();
+        SocialUser f1 = LM.getFriendByID("ktplay1"), f2 = LM.getFriendByID("ktplay2"), f3 = LM.getFriendByID("ktplay3");
+        LM.checkDay();
         GlobalVars.CurStageNum = 3;
-        lm.askForHeart(new List<SocialUser> { f1, f2 });
-        lm.askForKey(new List<SocialUser> { f1 });
-        lm.giveHeart(f3);
-        lm.giveKey(f2, "3");
+        // One ask at a time waits for its answer; the last two are refused (server unreachable).
+        LM.askForHeart(new List<SocialUser> { f1, f2 });
+        Engine.Step();
+        LM.askForKey(new List<SocialUser> { f1 });
+        Engine.Step();
+        LM.giveHeart(f3);
+        LM.giveKey(f2, "3");
+        Engine.Step();
+        Kii.SetServerCodeHandler("send_request", null);
+        LM.askForHeart(new List<SocialUser> { f3 });
+        Engine.Step();
+        LM.askForKey(new List<SocialUser> { f2 });
+        Engine.Step();
         Assert.Equal(new[] { "askheart ktplay1,ktplay2", "askKey_3 ktplay1", "giveheart ktplay3", "giveKey_3 ktplay2" }, m_sent.ToArray());
-        lm.checkDay();
+        // The answered asks are saved for the day.
+        Assert.Equal("ktplay1,ktplay2, ktplay1,", SaveDataInJson.Instance.GetString("ask_heart_friends") + " " + SaveDataInJson.Instance.GetString("ask_key_friends"));
+        LM.checkDay();
         // The ask list's cells: a friend asked today is greyed and cannot be picked.
         UIFriendCell asked = Cell(f1), open = Cell(f3);
         asked.m_button.OnClick();
         open.m_button.OnClick();
         Assert.Equal("MailBoard_b MailBoard_a", asked.m_bg.spriteName + " " + open.m_bg.spriteName);
         Assert.True(open.m_checkObj.activeSelf && !asked.m_checked);
-        Assert.False(lm.canAskForHeart(f1) || lm.canAskForHeart(f2) || lm.canAskForKey(f1) || lm.canGiveToFriend(f3));
-        Assert.True(lm.canAskForHeart(f3) && lm.canAskForKey(f2) && lm.canGiveToFriend(f1));
+        Assert.False(LM.canAskForHeart(f1) || LM.canAskForHeart(f2) || LM.canAskForKey(f1) || LM.canGiveToFriend(f3));
+        Assert.True(LM.canAskForHeart(f3) && LM.canAskForKey(f2) && LM.canGiveToFriend(f1));
         // Next day everything is open again.
         SaveDataInJson.Instance.SetString("lastDayTime", DateTime.UtcNow.AddDays(-1).ToString());
-        lm.checkDay();
-        Assert.True(lm.canAskForHeart(f1) && lm.canAskForKey(f1) && lm.canGiveToFriend(f3));
+        LM.checkDay();
+        Assert.True(LM.canAskForHeart(f1) && LM.canAskForKey(f1) && LM.canGiveToFriend(f3));
     }
 
     [Fact]
@@ -280,21 +288,21 @@ public class SocialTests
         Map();
         // The map's heart bar fetches the requests once: doubles and stale or unknown ones are deleted.
         UIMapHeart bar = UIWindowManager.Singleton.GetUIWindow<UIMapHeart>();
-        LoginManager lm = LoginManager.Instance;
         Assert.Equal("2", bar.GetChildComponent<UILabel>("mailnum").text);
         Assert.Equal(new[] { "delete r3", "delete r6", "delete r7" }, m_sent.FindAll(x => x.StartsWith("delete")).ToArray());
-        Assert.Equal("r1 r2 r4 r5", lm.ReceiveHeart["ktplay1"].m_requestId + " " + lm.AskHeartRequst["ktplay2"].m_requestId + " " +
-            lm.AskKeyRequest["ktplay3askKey_3"].m_requestId + " " + lm.GiveKeyRequest["ktplay2"].m_requestId);
+        Assert.Equal("r1 r2 r4 r5", LM.ReceiveHeart["ktplay1"].m_requestId + " " + LM.AskHeartRequst["ktplay2"].m_requestId + " " +
+            LM.AskKeyRequest["ktplay3askKey_3"].m_requestId + " " + LM.GiveKeyRequest["ktplay2"].m_requestId);
 
         // Accept: friend 1's heart is taken, friend 2 gets one back, and both requests go.
         m_sent.Clear();
         int hearts = GlobalVars.HeartCount;
         bar.GetChildComponent<UIButton>("mailBtn").OnClick();
         bar.GetChildComponent<UIButton>("AcceptBtn").OnClick();
+        Engine.Step();
         Assert.Equal(hearts + 1, GlobalVars.HeartCount);
         Assert.Equal(new[] { "delete r1", "giveheart ktplay2", "delete r2" }, m_sent.ToArray());
-        Assert.Empty(lm.ReceiveHeart);
-        Assert.Empty(lm.AskHeartRequst);
+        Assert.Empty(LM.ReceiveHeart);
+        Assert.Empty(LM.AskHeartRequst);
         Assert.Equal("0", bar.GetChildComponent<UILabel>("mailnum").text);
     }
 
@@ -313,8 +321,7 @@ public class SocialTests
         Assert.NotNull(list.GetChild(0).GetChild(0).GetComponent<BoxCollider>());
         Assert.Equal(new Vector3(0.9f, 0.9f, 1.5f), list.GetChild(3).localPosition);
         // No avatar could be fetched: the icons leave the loading state.
-        Assert.True(list.GetChild(1).Find("Icon").gameObject.activeSelf);
-        Assert.False(list.GetChild(1).Find("loading").gameObject.activeSelf);
+        Assert.True(Shown(list.GetChild(1), "Icon") && !Shown(list.GetChild(1), "loading"));
 
         UIFriendIconList3DModule icons = list.GetComponent<UIFriendIconList3DModule>();
         icons.OnClickFirstHead();
@@ -355,8 +362,7 @@ public class SocialTests
         KTInfoWindow.SetVisible(true);
         Engine.Step();
         Debug.Log("shown");
-        // The text the window draws.
-        string info = (string)typeof(KTInfoWindow).GetField("s_info", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+        string info = (string)typeof(KTInfoWindow).GetField("s_info", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
         Assert.Equal("\nshown\nThe info display here!", info);
     }
 }

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using System.Reflection;
 using JsonOrg;
 using KiiCorp.Cloud.Storage;
 using UnityEngine;
+using ZalsaRix.Config;
 using Xunit;
 
 // Issue 13: the store, buying items and moon, the server purchase, the pay SDK and the publishers.
@@ -37,11 +37,22 @@ public class StoreTests
         SaveDataInJson.Instance.saveAntiCheat("moonCoin", new AntiCheat(moon));
     }
 
-    // As after a cloud login; the login itself is the login job's.
+    // A cloud login as the game makes it; the server's sync_user_new keeps the player's level and wallet.
     static void CloudLoggedIn()
     {
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        typeof(LoginManager).GetField("m_isKiiLogin", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(LoginManager.Instance, true);
+        Kii.SetServerCodeHandler("sync_user_new", delegate(JsonObject q)
+        {
+            string json = "{'id':" + q.GetInt("id") + ",'action':'login','device':'" + q.GetString("device") + "','time':" + LoginManager.dateToTimeStamp(System.DateTime.UtcNow)
+                + ",'level':" + q.GetInt("level") + ",'cLevel':" + q.GetInt("cLevel") + ",'gold':" + q.GetInt("gold") + ",'moon':" + q.GetInt("moon")
+                + ",'maxHeart':5,'heart':5,'items':'0','heartTime':'0','scores':'','stars':'','fails':'','skill':'0|0|0|0|0|0|0|0|0|0|0|0|0','slot':'0|0|0'";
+            foreach (string key in "vip firstLife firstRevive buyPack firstCharge ftue cloudNum unlockLevel unlockLevelInGame unlockStage skillFtue skillFtue1 ward archive0 archive1 archive2 archive3 archive4 archive5 archive6 archive7 archive8 archive9".Split(' '))
+                json += ",'" + key + "':0";
+            return new JsonObject((json + "}").Replace('\'', '"'));
+        });
+        LoginManager.Instance.loginKii(null);
+        Engine.Step();
+        Assert.True(LoginManager.Instance.IsKiiLogin);
     }
 
     static void OpenStore()
@@ -189,6 +200,7 @@ public class StoreTests
             return new JsonObject().Put("gold", 460).Put("moon", 0).Put("firstPlus5", 0).Put("item", 1).Put("num", 1);
         });
         connect.show("icon", "ItemInGame_Hammer", 1, results.Add);
+        Engine.Step();
 
         // No network: the notice, then failure, not the last purchase's success.
         Application.internetReachability = NetworkReachability.NotReachable;
@@ -199,6 +211,7 @@ public class StoreTests
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Kii.SetServerCodeHandler("buy_item_new", delegate(JsonObject a) { return new JsonObject().Put("err", "gold"); });
         connect.show("icon", "ItemInGame_Hammer", 1, results.Add);
+        Engine.Step();
         Assert.Equal("Failure_connect", connect.m_text.text);
         Click(connect, "Finish");
         Assert.Equal(new bool[] { true, false, false }, results.ToArray());

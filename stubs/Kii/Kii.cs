@@ -1,6 +1,7 @@
 // Stand-in for the Kii Cloud SDK (KiiCorp.Cloud.Storage): the game's server code entries.
 // An entry answers through the handler that a test or run sets for its name; the handler gets the
 // argument's JSON and gives the reply. With no handler the call fails as with an unreachable server.
+// As with the SDK, an asynchronous call answers on a later frame: KiiInitializeBehaviour delivers it.
 using System;
 using System.Collections.Generic;
 using JsonOrg;
@@ -12,6 +13,8 @@ namespace KiiCorp.Cloud.Storage
         public enum Site { JP, SG, CN3 }
 
         static Dictionary<string, Func<JsonObject, JsonObject>> s_handlers = new Dictionary<string, Func<JsonObject, JsonObject>>();
+        // Answers waiting for the next frame.
+        internal static List<Action> s_pending = new List<Action>();
 
         public static KiiServerCodeEntry ServerCodeEntry(string entryName)
         {
@@ -24,9 +27,21 @@ namespace KiiCorp.Cloud.Storage
             s_handlers[entryName] = handler;
         }
 
+        // Also drops the answers not yet delivered.
         public static void ClearServerCodeHandlers()
         {
             s_handlers.Clear();
+            s_pending.Clear();
+        }
+
+        internal static void DeliverPending()
+        {
+            Action[] due = s_pending.ToArray();
+            s_pending.Clear();
+            foreach (Action a in due)
+            {
+                a();
+            }
         }
 
         internal static Func<JsonObject, JsonObject> GetHandler(string entryName)
@@ -61,8 +76,13 @@ namespace KiiCorp.Cloud.Storage
             return new KiiServerCodeExecResult(new JsonObject().Put("returnedValue", reply));
         }
 
-        // The callback runs at once, with the result or with the failure.
+        // The server answers on the next frame; the callback gets the result or the failure.
         public void Execute(KiiServerCodeEntryArgument argument, KiiServerCodeEntryCallback callback)
+        {
+            Kii.s_pending.Add(delegate { Answer(argument, callback); });
+        }
+
+        void Answer(KiiServerCodeEntryArgument argument, KiiServerCodeEntryCallback callback)
         {
             KiiServerCodeExecResult result = null;
             Exception error = null;

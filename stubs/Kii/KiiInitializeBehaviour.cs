@@ -1,5 +1,5 @@
 // Stand-in for the Kii Cloud SDK's scene component (KiiCorp.Cloud.Unity.KiiInitializeBehaviour):
-// holds the app id, key and site that the launcher sets. Nothing is contacted.
+// holds the app id, key and site that the launcher sets, and delivers the server's answers each frame.
 using UnityEngine;
 using KiiCorp.Cloud.Storage;
 
@@ -10,5 +10,10 @@ namespace KiiCorp.Cloud.Unity
         public string AppID;
         public string AppKey;
         public Kii.Site Site;
+
+        void Update()
+        {
+            Kii.DeliverPending();
+        }
     }
 }
