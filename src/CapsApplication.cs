@@ -142,7 +142,7 @@ public class CapsApplication
     {
         foreach (DataItem item in DataManager.Instance.m_storeItems)
         {
-            if (item == null || item.m_productId != productId)
+            if (item.m_productId != productId)
             {
                 continue;
             }

@@ -66,8 +66,7 @@ public class CloudStore
     {
         LoginManager.Instance.loginKii(delegate(bool success)
         {
-            if (callback != null)
-                callback();
+            callback();
         });
     }
 

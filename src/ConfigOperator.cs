@@ -38,7 +38,7 @@ namespace Webgame.Utility
         {
             if (clear)
                 Dispose();
-            StringReader reader = new StringReader(text == null ? string.Empty : text);
+            StringReader reader = new StringReader(text);
             string line;
             while ((line = reader.ReadLine()) != null)
             {
@@ -80,7 +80,7 @@ namespace Webgame.Utility
         public List<string[]> ReadTextTable(string text, string[] separators)
         {
             List<string[]> rows = new List<string[]>();
-            StringReader reader = new StringReader(text == null ? string.Empty : text);
+            StringReader reader = new StringReader(text);
             string line;
             while ((line = reader.ReadLine()) != null)
             {

@@ -53,8 +53,9 @@ public class DataManager
         {
             DataItem item = new DataItem();
             item.m_id = (string)h["m_id"];
-            item.m_name = h.ContainsKey("m_name") ? (string)h["m_name"] : item.m_id;
-            item.m_des = h.ContainsKey("m_des") ? (string)h["m_des"] : item.m_id + "_des";
+            // Localization keys: the id, and the id + "_des".
+            item.m_name = item.m_id;
+            item.m_des = item.m_id + "_des";
             item.m_texture = h.ContainsKey("m_texture") ? (string)h["m_texture"] : item.m_id;
             item.m_productId = h.ContainsKey("m_productId") ? (string)h["m_productId"] : string.Empty;
             // An item named after a PurchasedItem is that item.

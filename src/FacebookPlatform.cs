@@ -12,12 +12,7 @@ public class FacebookPlatform : SocialPlatform
 
     public override void Init()
     {
-        base.Init();
-        FB.Init(OnInitComplete);
-    }
-
-    private void OnInitComplete()
-    {
+        FB.Init(null);
     }
 
     public override bool IsLogin

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// One pooled fly effect of FlyEffectManager.
 /// </summary>

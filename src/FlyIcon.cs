@@ -17,10 +17,7 @@ public class FlyIcon : MonoBehaviour
 
     void Awake()
     {
-        if (m_tweens == null || m_tweens.Length == 0)
-        {
-            m_tweens = GetComponents<UITweener>();
-        }
+        m_tweens = GetComponents<UITweener>();
     }
 
     /// <summary>

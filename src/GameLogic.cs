@@ -1,14 +1,11 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 /// <summary>
-/// The stage being played: its flow, pause and item flags, the steps and time left (on
-/// PlayingStageData, a copy of the stage) and the pool of upcoming piece colours, which the player
-/// model's tactic decides. The board itself is not part of these files.
+/// The stage being played: its flow, pause and item flags, and the steps and time left (on
+/// PlayingStageData, a copy of the stage). The board itself is not part of these files.
 /// </summary>
 public class GameLogic
 {
-    const int COLOR_POOL_SIZE = 81;   // one colour per cell of the 9x9 board
     const int BOARD_SIZE = 9;
 
     static GameLogic m_singleton = null;
@@ -23,12 +20,9 @@ public class GameLogic
     public bool m_isLockQuit;       // an item is flying in; quitting waits
     public bool IsUsingStopTimeItem;
     public bool IsStopingChocoGrowItem;
-    public List<int> m_colorPool = new List<int>();
 
     TGameFlow m_gameFlow = TGameFlow.EGameState_Ready;
     bool m_isPause;
-    int m_colorBlockX;
-    int m_colorBlockY;
 
     // Starts play on GlobalVars.CurStageData.
     public GameLogic()
@@ -85,21 +79,10 @@ public class GameLogic
         Random.seed = (int)(System.DateTime.Now.Ticks % 1000000);
     }
 
-    /// <summary>
-    /// Draws the upcoming colours again from the current tactic's weights (after a difficulty
-    /// change); with reseed, Random is reseeded first.
-    /// </summary>
+    // After a difficulty change the board draws its upcoming colours anew; the board is not
+    // part of these files, so there is no pool here to refill.
     public void RefillColorPool(bool reseed)
     {
-        if (reseed)
-        {
-            ResetRandom();
-        }
-        m_colorPool.Clear();
-        for (int i = 0; i < COLOR_POOL_SIZE; i++)
-        {
-            m_colorPool.Add(PlayerModel.mInstance.GetColorIndex(Random.Range(0, 10000)));
-        }
     }
 
     // The game-over countdown is called off: an after-game item gave more steps or time.
@@ -118,11 +101,10 @@ public class GameLogic
         PlayingStageData.TimeLimit += seconds;
     }
 
-    // The cell that the pre-game colour item turns into a colour block.
+    // The cell that the pre-game colour item turns into a colour block (on the board, which is
+    // not part of these files).
     public void setColorBlock(int x, int y)
     {
-        m_colorBlockX = x;
-        m_colorBlockY = y;
     }
 
     /// <summary>

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// Drives the quest tips of the game bar. No stage of this version carries quests, so the tips stay
 /// hidden.
@@ -24,7 +22,7 @@ public class GameQuestHandler
     {
         foreach (UISprite tip in tips)
         {
-            if (tip != null && tip.gameObject.activeSelf)
+            if (tip != null)
             {
                 tip.gameObject.SetActive(false);
             }

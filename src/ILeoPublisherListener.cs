@@ -1,13 +1,7 @@
 /// <summary>
-/// The Leo SDK's answers, which its Java side sends by name to the publisher object; each message
-/// is a '#'-separated list (LeoHelper parses them).
+/// What answers the Leo SDK. Its Java side sends each answer by name to the publisher object
+/// (LeoPublisher's Leo...Response methods), so nothing calls them through this interface.
 /// </summary>
 public interface ILeoPublisherListener
 {
-    void LeoInitializeResponse(string message);
-    void LeoLoginResponse(string message);
-    void LeoFBLoginResponse(string message);
-    void LeoLogoutResponse(string message);
-    void LeoJiFenQiangResponse(string message);
-    void LeoPurchaseResponse(string message);
 }

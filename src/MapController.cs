@@ -133,14 +133,10 @@ public class MapController : MonoBehaviour
             CurState = MapState.idle;
     }
 
-    // A newly released stage: its button is drawn again and the head goes on to it if due.
+    // A newly released stage. The caller has just run refresh, which drew its button; there is
+    // no opening effect to play.
     public void OpenNewButton(int stage)
     {
-        Transform btn = GetStageBtn(stage);
-        if (btn == null)
-            return;
-        m_map.RefreshButton(btn, stage - 1, stage <= GlobalVars.AvailabeStageCount, stage <= GlobalVars.TotalStageCount);
-        PlaceHead();
     }
 
     /// <summary>

@@ -61,11 +61,6 @@ public class SaveDataInJson
             root["data"] = m_data;
             root["antiCheat"] = m_antiCheat;
         }
-        else if (name != ARRAY_FILE)
-        {
-            Debug.LogError("SaveDataInJson: unknown file " + name);
-            return;
-        }
         File.WriteAllText(Path.Combine(Application.persistentDataPath, name), JSON.JsonEncode(root));
     }
 

@@ -10,7 +10,6 @@ using UnityEngine;
 public class SynState
 {
     protected string m_error = string.Empty;
-    protected MonoBehaviour m_runner;
 
     private List<Action> m_ops = new List<Action>();
     private int m_index = 0;
@@ -19,9 +18,9 @@ public class SynState
     private bool m_stepping = false;  // a moveNext loop is on the stack
     private bool m_pending = false;   // a step asked to go on while the loop was busy
 
+    // LoginManager hands on its coroutine runner; no step here needs it.
     public SynState(MonoBehaviour runner)
     {
-        m_runner = runner;
     }
 
     public bool IsError

@@ -1,24 +1,6 @@
-using UnityEngine;
-
 /// <summary>
 /// Ask-friends panel (hearts and keys); hidden while a level runs.
 /// </summary>
-public class UIAskFriends : MonoBehaviour
+public class UIAskFriends : SceneSingleton<UIAskFriends>
 {
-    static UIAskFriends m_instance;
-
-    public static UIAskFriends Instance
-    {
-        get { return m_instance; }
-    }
-
-    void Awake()
-    {
-        m_instance = this;
-    }
-
-    void OnDestroy()
-    {
-        m_instance = null;
-    }
 }

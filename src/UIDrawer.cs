@@ -1,13 +1,10 @@
-using UnityEngine;
-
 /// <summary>
-/// Root of what a level draws on screen outside its windows. init makes a fresh root when a
-/// level starts; clear destroys it, and all drawn under it, when the map comes back.
+/// What a level draws on screen outside its windows. Nothing here draws that way, so the start of
+/// a level (init) and the return to the map (clear) have nothing to make or destroy.
 /// </summary>
 public class UIDrawer
 {
     private static UIDrawer m_singleton;
-    private GameObject m_root;
 
     public static UIDrawer Singleton
     {
@@ -21,14 +18,9 @@ public class UIDrawer
 
     public void init()
     {
-        clear();
-        m_root = new GameObject("UIDrawer");
     }
 
     public void clear()
     {
-        if (m_root != null)
-            Object.Destroy(m_root);
-        m_root = null;
     }
 }

@@ -1,24 +1,6 @@
-using UnityEngine;
-
 /// <summary>
 /// Map animation layer (stage unlock and similar effects); hidden while a level runs.
 /// </summary>
-public class UIMapAnim : MonoBehaviour
+public class UIMapAnim : SceneSingleton<UIMapAnim>
 {
-    static UIMapAnim m_instance;
-
-    public static UIMapAnim Instance
-    {
-        get { return m_instance; }
-    }
-
-    void Awake()
-    {
-        m_instance = this;
-    }
-
-    void OnDestroy()
-    {
-        m_instance = null;
-    }
 }

@@ -6,10 +6,8 @@ using UnityEngine;
 /// ready text (a missing key comes back as itself). A button hides the popup, then runs its
 /// function.
 /// </summary>
-public class UIPopup : MonoBehaviour
+public class UIPopup : SceneSingleton<UIPopup>
 {
-    static UIPopup m_instance;
-
     public GameObject m_anchor;
     public UILabel m_text;
     public UIButton m_okBtn;
@@ -18,22 +16,12 @@ public class UIPopup : MonoBehaviour
     Action m_okFunc;
     Action m_cancelFunc;
 
-    public static UIPopup Instance
+    protected override void Awake()
     {
-        get { return m_instance; }
-    }
-
-    void Awake()
-    {
-        m_instance = this;
+        base.Awake();
         m_anchor.SetActive(false);
         EventDelegate.Set(m_okBtn.onClick, () => { hide(m_okFunc); });
         EventDelegate.Set(m_cancelBtn.onClick, () => { hide(m_cancelFunc); });
-    }
-
-    void OnDestroy()
-    {
-        m_instance = null;
     }
 
     public void show(string text, bool showCancel, Action okFunc, Action cancelFunc = null)

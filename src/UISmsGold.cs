@@ -5,11 +5,9 @@ using ZalsaRix.Config;
 /// Offers an SMS coin pack when the player is short of coins for an item. The pack is paid through
 /// the ZalsaRix SDK; only a paid answer adds its coins and runs the callback with the show data.
 /// </summary>
-public class UISmsGold : MonoBehaviour
+public class UISmsGold : SceneSingleton<UISmsGold>
 {
     public delegate void Callback(object[] datas);
-
-    static UISmsGold m_instance;
 
     public GameObject m_anchor;
     public UILabel m_text;
@@ -19,22 +17,12 @@ public class UISmsGold : MonoBehaviour
     DataItem m_iap;
     object[] m_datas;
 
-    public static UISmsGold Instance
+    protected override void Awake()
     {
-        get { return m_instance; }
-    }
-
-    void Awake()
-    {
-        m_instance = this;
+        base.Awake();
         m_anchor.SetActive(false);
         EventDelegate.Set(m_okBtn.onClick, onClickOk);
         EventDelegate.Set(m_closeBtn.onClick, onClickClose);
-    }
-
-    void OnDestroy()
-    {
-        m_instance = null;
     }
 
     /// <summary>

@@ -7,7 +7,10 @@ using UnityEngine;
 /// </summary>
 public class UIWait : UIWindow
 {
-    public bool m_isShow = false;
+    public bool m_isShow
+    {
+        get { return Visible; }
+    }
 
     UILabel m_label;
     GameObject m_cancelBtn;
@@ -58,7 +61,6 @@ public class UIWait : UIWindow
     public void setCancel(Action onCancel)
     {
         m_onCancel = onCancel;
-        m_cancelBtn.SetActive(onCancel != null);
     }
 
     public void EndWait()
@@ -98,18 +100,6 @@ public class UIWait : UIWindow
         EndWait();
         if (onCancel != null)
             onCancel();
-    }
-
-    public override void OnShow()
-    {
-        base.OnShow();
-        m_isShow = true;
-    }
-
-    public override void OnHide()
-    {
-        base.OnHide();
-        m_isShow = false;
     }
 
     public override void OnUpdate()

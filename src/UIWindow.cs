@@ -17,10 +17,6 @@ public class UIWindow
     public GameObject mUIObject;
     public UIWindowState uiWindowState = UIWindowState.Hided;
 
-    public UIWindow()
-    {
-    }
-
     public bool Visible
     {
         get { return uiWindowState == UIWindowState.Show; }

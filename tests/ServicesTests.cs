@@ -105,4 +105,17 @@ public class ServicesTests
         Engine.Step();
         Assert.Null(UIWindowManager.Singleton.GetUIWindow("UIMessageBox"));
     }
+
+    [Fact]
+    public void WaitRunsOutAfterItsSeconds()
+    {
+        UIWait wait = UIWindowManager.Singleton.CreateWindow<UIWait>(false, true);
+        KiiState got = KiiState.Success;
+        wait.StartWaitWithParam(5, "wait", state => got = state, null);
+        Engine.RunFrames(149);
+        Assert.True(wait.Visible);
+        Engine.RunFrames(2);
+        Assert.False(wait.Visible);
+        Assert.Equal(KiiState.TimeOut, got);
+    }
 }

@@ -51,7 +51,7 @@ public static class KTPlay
 
     public class KTPlayCallbackParams
     {
-        public enum KTPlayEvent { DID_APPEAR, DID_DISAPPEAR }
+        public enum KTPlayEvent { DID_DISAPPEAR }
 
         public KTPlayEvent KTPlayEventResult;
 

@@ -28,8 +28,6 @@ namespace JsonOrg
             return this;
         }
 
-        public bool Has(string key) { return m_values.ContainsKey(key); }
-
         // A value that is not a string comes back as its JSON text.
         public string GetString(string key)
         {
@@ -38,8 +36,6 @@ namespace JsonOrg
         }
 
         public int GetInt(string key) { return Convert.ToInt32(m_values[key], CultureInfo.InvariantCulture); }
-        public long GetLong(string key) { return Convert.ToInt64(m_values[key], CultureInfo.InvariantCulture); }
-        public bool GetBoolean(string key) { return Convert.ToBoolean(m_values[key], CultureInfo.InvariantCulture); }
         public JsonArray GetJsonArray(string key) { return (JsonArray)m_values[key]; }
 
         public override string ToString()
@@ -65,7 +61,6 @@ namespace JsonOrg
         }
 
         public int Length() { return m_values.Count; }
-        public int GetInt(int index) { return Convert.ToInt32(m_values[index], CultureInfo.InvariantCulture); }
         public string GetString(int index) { object v = m_values[index]; return v is string ? (string)v : JsonText.Write(v); }
 
         public override string ToString()

@@ -9,7 +9,6 @@ public class UILocalize : MonoBehaviour
 
     public string key
     {
-        get { return m_key; }
         set { m_key = value; Localize(); }
     }
 

@@ -68,12 +68,8 @@ public class EventDelegate
 public class UIButton : MonoBehaviour
 {
     public List<EventDelegate> onClick = new List<EventDelegate>();
-    // The object whose sprite and color show the button's state; this object when not set.
-    public GameObject tweenTarget;
 
     [SerializeField] bool m_isEnabled = true;
-    [SerializeField] string m_normalSprite;
-    [SerializeField] Color m_defaultColor = Color.white;
 
     public bool isEnabled
     {
@@ -81,13 +77,12 @@ public class UIButton : MonoBehaviour
         set { m_isEnabled = value; }
     }
 
+    // The sprite and color on this object show the button's state.
     public string normalSprite
     {
-        get { return m_normalSprite; }
         set
         {
-            m_normalSprite = value;
-            UISprite sprite = Target().GetComponent<UISprite>();
+            UISprite sprite = GetComponent<UISprite>();
             if (sprite != null)
                 sprite.spriteName = value;
         }
@@ -95,19 +90,12 @@ public class UIButton : MonoBehaviour
 
     public Color defaultColor
     {
-        get { return m_defaultColor; }
         set
         {
-            m_defaultColor = value;
-            UIWidget widget = Target().GetComponent<UIWidget>();
+            UIWidget widget = GetComponent<UIWidget>();
             if (widget != null)
                 widget.color = value;
         }
-    }
-
-    GameObject Target()
-    {
-        return tweenTarget != null ? tweenTarget : gameObject;
     }
 
     public void OnClick()
@@ -119,7 +107,6 @@ public class UIButton : MonoBehaviour
 
 public class UIToggle : MonoBehaviour
 {
-    public bool value;
 }
 
 // Passes input on to target (a scroll view's drag area); nothing sends input here.
@@ -128,13 +115,9 @@ public class UIForwardEvents : MonoBehaviour
     public GameObject target;
 }
 
-// Lays out its active children in cells, maxPerLine to a line (0: one line).
+// Lays out its active children in one line of cells.
 public class UIGrid : MonoBehaviour
 {
-    public enum Arrangement { Horizontal, Vertical }
-
-    public Arrangement arrangement = Arrangement.Horizontal;
-    public int maxPerLine;
     public float cellWidth = 200f;
     public float cellHeight = 200f;
     public bool repositionNow;
@@ -156,23 +139,14 @@ public class UIGrid : MonoBehaviour
     public void Reposition()
     {
         int x = 0;
-        int y = 0;
         Transform t = transform;
         for (int i = 0; i < t.childCount; ++i)
         {
             Transform child = t.GetChild(i);
             if (!child.gameObject.activeSelf)
                 continue;
-            float z = child.localPosition.z;
-            if (arrangement == Arrangement.Horizontal)
-                child.localPosition = new Vector3(cellWidth * x, -cellHeight * y, z);
-            else
-                child.localPosition = new Vector3(cellWidth * y, -cellHeight * x, z);
-            if (++x >= maxPerLine && maxPerLine > 0)
-            {
-                x = 0;
-                ++y;
-            }
+            child.localPosition = new Vector3(cellWidth * x, 0f, child.localPosition.z);
+            ++x;
         }
     }
 }

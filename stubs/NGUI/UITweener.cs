@@ -1,11 +1,11 @@
 // Stand-in for NGUI (UI toolkit): a small working replacement of its tweens. A tween advances in
-// Update while enabled and fires onFinished when a Once tween reaches its end.
+// Update while enabled and fires onFinished when it reaches its end.
 using System.Collections.Generic;
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-    public enum Style { Once, Loop, PingPong }
+    public enum Style { Once }
 
     public Style style = Style.Once;
     public AnimationCurve animationCurve = new AnimationCurve(new Keyframe(0f, 0f, 0f, 1f), new Keyframe(1f, 1f, 1f, 0f));
@@ -19,13 +19,6 @@ public abstract class UITweener : MonoBehaviour
     float m_direction = 1f;
     float m_delayLeft;
     bool m_started;
-
-    // 0 at the start, 1 at the end.
-    public float tweenFactor
-    {
-        get { return m_factor; }
-        set { m_factor = Mathf.Clamp01(value); Sample(m_factor, false); }
-    }
 
     void Update()
     {
@@ -45,25 +38,7 @@ public abstract class UITweener : MonoBehaviour
         }
 
         m_factor += (duration > 0f ? delta / duration : 1f) * m_direction;
-        if (style == Style.Loop)
-        {
-            if (m_factor > 1f || m_factor < 0f)
-                m_factor -= Mathf.FloorToInt(m_factor);
-        }
-        else if (style == Style.PingPong)
-        {
-            if (m_factor > 1f)
-            {
-                m_factor = 2f - m_factor;
-                m_direction = -m_direction;
-            }
-            else if (m_factor < 0f)
-            {
-                m_factor = -m_factor;
-                m_direction = -m_direction;
-            }
-        }
-        else if (m_direction > 0f ? m_factor >= 1f : m_factor <= 0f)
+        if (m_direction > 0f ? m_factor >= 1f : m_factor <= 0f)
         {
             m_factor = Mathf.Clamp01(m_factor);
             Sample(m_factor, true);
@@ -144,23 +119,11 @@ public class TweenColor : UITweener
     public Color from = Color.white;
     public Color to = Color.white;
 
-    Color m_value = Color.white;
-
-    public Color value
-    {
-        get { return m_value; }
-        set
-        {
-            m_value = value;
-            UIWidget widget = GetComponent<UIWidget>();
-            if (widget != null)
-                widget.color = value;
-        }
-    }
-
     protected override void OnUpdate(float factor, bool isFinished)
     {
-        value = Color.Lerp(from, to, factor);
+        UIWidget widget = GetComponent<UIWidget>();
+        if (widget != null)
+            widget.color = Color.Lerp(from, to, factor);
     }
 }
 
@@ -170,15 +133,9 @@ public class TweenPosition : UITweener
     public Vector3 from;
     public Vector3 to;
 
-    public Vector3 value
-    {
-        get { return transform.localPosition; }
-        set { transform.localPosition = value; }
-    }
-
     protected override void OnUpdate(float factor, bool isFinished)
     {
-        value = Vector3.Lerp(from, to, factor);
+        transform.localPosition = Vector3.Lerp(from, to, factor);
     }
 }
 
@@ -188,14 +145,8 @@ public class TweenScale : UITweener
     public Vector3 from = Vector3.one;
     public Vector3 to = Vector3.one;
 
-    public Vector3 value
-    {
-        get { return transform.localScale; }
-        set { transform.localScale = value; }
-    }
-
     protected override void OnUpdate(float factor, bool isFinished)
     {
-        value = Vector3.Lerp(from, to, factor);
+        transform.localScale = Vector3.Lerp(from, to, factor);
     }
 }

@@ -5,18 +5,16 @@ using UnityEngine;
 
 public class UIWidget : MonoBehaviour
 {
-    public enum AspectRatioSource { Free, BasedOnWidth, BasedOnHeight }
+    public enum AspectRatioSource { Free, BasedOnWidth }
 
     public int width = 100;
     public int height = 100;
-    public int depth;
     public Color color = Color.white;
     public float aspectRatio = 1f;
     public AspectRatioSource keepAspectRatio = AspectRatioSource.Free;
 
     public float alpha
     {
-        get { return color.a; }
         set { color.a = value; }
     }
 
@@ -37,18 +35,17 @@ public class UIWidget : MonoBehaviour
         }
     }
 
-    // A kept aspect ratio wins over the side it is not based on.
+    // A ratio kept on the width sets the height.
     public void SetDimensions(int w, int h)
     {
         if (keepAspectRatio == AspectRatioSource.BasedOnWidth)
             h = Mathf.RoundToInt(w / aspectRatio);
-        else if (keepAspectRatio == AspectRatioSource.BasedOnHeight)
-            w = Mathf.RoundToInt(h * aspectRatio);
         width = w;
         height = h;
     }
 
-    public virtual void MakePixelPerfect()
+    // The art is blank: no size to take from it.
+    public void MakePixelPerfect()
     {
     }
 }
@@ -81,20 +78,8 @@ public class UILabel : UIWidget
 
 public class UISprite : UIWidget
 {
-    public UIAtlas atlas;
     public string spriteName = "";
     public float fillAmount = 1f;
-
-    // Takes the size the atlas gives the sprite.
-    public override void MakePixelPerfect()
-    {
-        UISpriteData sd = atlas != null ? atlas.GetSprite(spriteName) : null;
-        if (sd != null)
-        {
-            width = sd.width;
-            height = sd.height;
-        }
-    }
 }
 
 public class UITexture : UIWidget
@@ -104,25 +89,12 @@ public class UITexture : UIWidget
 
 public class UISpriteData
 {
-    public string name;
-    public int width;
-    public int height;
 }
 
 public class UIAtlas : MonoBehaviour
 {
     public List<UISpriteData> spriteList = new List<UISpriteData>();
     public Material spriteMaterial;
-
-    public UISpriteData GetSprite(string name)
-    {
-        for (int i = 0; i < spriteList.Count; ++i)
-        {
-            if (spriteList[i].name == name)
-                return spriteList[i];
-        }
-        return null;
-    }
 }
 
 public class UIDrawCall
@@ -144,7 +116,7 @@ public class UIPanel : MonoBehaviour
 
 public class UIStretch : MonoBehaviour
 {
-    public enum Style { None, Horizontal, Vertical, Both }
+    public enum Style { None, Horizontal }
 
     public Style style = Style.None;
 }

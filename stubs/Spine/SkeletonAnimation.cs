@@ -37,7 +37,6 @@ namespace Spine
     public class Animation
     {
         public string Name;
-        public float Duration;
     }
 
     public class TrackEntry
@@ -100,7 +99,7 @@ namespace Spine
             {
                 if (t.Count == 0) continue;
                 t[0].Time += delta;
-                if (t.Count > 1 && !t[0].Loop && t[0].Time >= t[0].Animation.Duration + t[1].Delay)
+                if (t.Count > 1 && !t[0].Loop && t[0].Time >= t[1].Delay)
                 {
                     t.RemoveAt(0);
                 }

@@ -1,13 +1,12 @@
 // Stand-in for UnityEngine (engine): Application, Debug, SystemInfo and the web requests (no network here).
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum SystemLanguage { Chinese = 6, English = 10 }
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum RuntimePlatform { Android }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
+    public enum SystemLanguage { English }
+    public enum LogType { Error, Warning, Log, Exception }
 
     public static class Application
     {
@@ -68,11 +67,11 @@ namespace UnityEngine
         public static string deviceUniqueIdentifier = "0123456789abcdef";
     }
 
+    // nothing is sent, so the fields are not kept
     public class WWWForm
     {
-        List<string> m_fields = new List<string>();
-        public void AddField(string fieldName, string value) { m_fields.Add(fieldName + "=" + value); }
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName) { m_fields.Add(fieldName + "=" + fileName); }
+        public void AddField(string fieldName, string value) { }
+        public void AddBinaryData(string fieldName, byte[] contents, string fileName) { }
     }
 
     // no network: the request fails one frame after it is made
@@ -90,8 +89,6 @@ namespace UnityEngine
     public class AndroidJavaObject : IDisposable
     {
         public AndroidJavaObject(string className, params object[] args) { }
-        public void Call(string methodName, params object[] args) { }
-        public T Call<T>(string methodName, params object[] args) { return default(T); }
         public void CallStatic(string methodName, params object[] args) { }
         public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
         public T GetStatic<T>(string fieldName) { return default(T); }

@@ -51,9 +51,6 @@ namespace UnityEngine
             return dir;
         }
 
-        // the device app goes to the background (true) or comes back (false)
-        public static void Pause(bool paused) { SendAll("OnApplicationPause", paused); }
-
         public static void RunFrames(int n) { for (int i = 0; i < n && !s_quit; i++) Step(); }
 
         public static void Step()
@@ -320,41 +317,30 @@ namespace UnityEngine
             Coroutine c = new Coroutine();
             c.m_owner = owner; c.m_name = name; c.m_routine = routine;
             if (routine == null) { c.m_done = true; return c; }
-            c.m_stack.Push(routine);
             c.m_frame = Time.frameCount;
             s_coroutines.Add(c);
             Advance(c);
             return c;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, object which)
+        // all of the owner's coroutines when name is null
+        internal static void StopCoroutines(MonoBehaviour owner, string name)
         {
             foreach (Coroutine c in s_coroutines)
-                if (c.m_owner == owner && (which == null || which == c || which == c.m_routine || (which is string && (string)which == c.m_name)))
+                if (c.m_owner == owner && (name == null || name == c.m_name))
                     c.m_done = true;
         }
 
         // runs the routine to its next yield
         static void Advance(Coroutine c)
         {
-            while (!c.m_done)
-            {
-                IEnumerator e = c.m_stack.Peek();
-                bool more;
-                try { more = e.MoveNext(); }
-                catch (Exception ex) { LogException(ex); c.m_done = true; break; }
-                if (!more)
-                {
-                    c.m_stack.Pop();
-                    if (c.m_stack.Count == 0) c.m_done = true;
-                    continue;
-                }
-                object y = e.Current;
-                if (y is IEnumerator) { c.m_stack.Push((IEnumerator)y); continue; }
-                c.m_wait = y;
-                if (y is WaitForSeconds) ((WaitForSeconds)y).m_until = Time.time + ((WaitForSeconds)y).m_seconds;
-                break;
-            }
+            bool more;
+            try { more = c.m_routine.MoveNext(); }
+            catch (Exception ex) { LogException(ex); more = false; }
+            if (!more) { c.m_done = true; return; }
+            object y = c.m_routine.Current;
+            c.m_wait = y;
+            if (y is WaitForSeconds) ((WaitForSeconds)y).m_until = Time.time + ((WaitForSeconds)y).m_seconds;
         }
 
         static bool Ready(object y, bool endOfFrame)
@@ -364,7 +350,6 @@ namespace UnityEngine
             if (y is WaitForSeconds) return Time.time >= ((WaitForSeconds)y).m_until;
             if (y is AsyncOperation) return ((AsyncOperation)y).isDone;
             if (y is WWW) return ((WWW)y).isDone;
-            if (y is Coroutine) return ((Coroutine)y).m_done;
             return true;
         }
 
@@ -396,7 +381,6 @@ namespace UnityEngine
             if (LevelLoaded != null) LevelLoaded(op.m_level);
             if (!op.m_additive) SendAll("OnLevelWasLoaded", 0);
             op.isDone = true;
-            op.progress = 1f;
         }
     }
 
@@ -414,7 +398,6 @@ namespace UnityEngine
         internal MonoBehaviour m_owner;
         internal string m_name;
         internal IEnumerator m_routine;
-        internal Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
         internal object m_wait;
         internal bool m_done;
         internal int m_frame = -1;
@@ -433,6 +416,5 @@ namespace UnityEngine
         internal string m_level;
         internal bool m_additive;
         public bool isDone;
-        public float progress;
     }
 }

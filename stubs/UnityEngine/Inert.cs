@@ -8,7 +8,7 @@ namespace UnityEngine
         public static int width = 640, height = 960;
     }
 
-    public enum KeyCode { None, Escape = 27, Space = 32, Mouse0 = 323, Mouse1, Mouse2 }
+    public enum KeyCode { Escape, Mouse0 }
 
     // keys are set by a test; Engine.Reset clears them
     public static class Input
@@ -55,13 +55,14 @@ namespace UnityEngine
             float h = Scale(v.z), w = h * Screen.width / Screen.height;
             return transform.TransformPoint(new Vector3((v.x - 0.5f) * w, (v.y - 0.5f) * h, v.z));
         }
-        public Vector3 WorldToScreenPoint(Vector3 p) { return ViewportToScreenPoint(WorldToViewportPoint(p)); }
-        public Vector3 ScreenToWorldPoint(Vector3 s) { return ViewportToWorldPoint(ScreenToViewportPoint(s)); }
-        public Vector3 ViewportToScreenPoint(Vector3 v) { return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z); }
-        public Vector3 ScreenToViewportPoint(Vector3 s) { return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
+        public Vector3 WorldToScreenPoint(Vector3 p)
+        {
+            Vector3 v = WorldToViewportPoint(p);
+            return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
+        }
         public Ray ScreenPointToRay(Vector3 s)
         {
-            Vector3 far = ScreenToWorldPoint(new Vector3(s.x, s.y, 1f));
+            Vector3 far = ViewportToWorldPoint(new Vector3(s.x / Screen.width, s.y / Screen.height, 1f));
             return new Ray(transform.position, far - transform.position);
         }
     }
@@ -117,14 +118,13 @@ namespace UnityEngine
         public int renderQueue = 3000;
         public Material() { }
         public Material(Material source) { mainTexture = source.mainTexture; renderQueue = source.renderQueue; }
-        Dictionary<string, object> m_values = new Dictionary<string, object>();
-        public void SetColor(string name, Color value) { m_values[name] = value; }
-        public void SetVector(string name, Vector4 value) { m_values[name] = value; }
+        // nothing is drawn, so shader values are not kept
+        public void SetColor(string name, Color value) { }
+        public void SetVector(string name, Vector4 value) { }
     }
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public Material sharedMaterial;
         // the first read gives the renderer its own copy, as in Unity
         public Material material
@@ -135,32 +135,28 @@ namespace UnityEngine
                 sharedMaterial = m_own;
                 return m_own;
             }
-            set { m_own = sharedMaterial = value; }
         }
         Material m_own;
     }
 
     public class MeshRenderer : Renderer { }
 
+    // nothing is animated
     public class ParticleSystem : Component
     {
-        public bool isPlaying;
-        public void Play() { isPlaying = true; }
+        public void Play() { }
     }
 
     public class Animator : Behaviour
     {
         public float speed = 1f;
-        public string state;
-        public void Play(string stateName) { state = stateName; }
+        public void Play(string stateName) { }
     }
 
     public class Animation : Behaviour
     {
-        public bool isPlaying;
-        public bool Play() { isPlaying = true; return true; }
-        public bool Play(string animationName) { isPlaying = true; return true; }
-        public void Stop() { isPlaying = false; }
+        public void Play() { }
+        public void Stop() { }
     }
 
     public static class RenderSettings

@@ -20,10 +20,8 @@ namespace UnityEngine
             return (object)a == (object)b;
         }
         public static bool operator !=(Object a, Object b) { return !(a == b); }
-        public static implicit operator bool(Object o) { return !IsNull(o); }
         public override bool Equals(object o) { return (object)this == o || (o == null && m_destroyed); }
         public override int GetHashCode() { return base.GetHashCode(); }
-        public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
         public static Object Instantiate(Object original) { return Engine.Clone(original); }
 
@@ -115,7 +113,6 @@ namespace UnityEngine
             return l.ToArray();
         }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return Cast<T>(GetComponentsInChildren(typeof(T), includeInactive)); }
-        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 
         void Collect(Type type, bool includeInactive, List<Component> l)
         {
@@ -132,20 +129,10 @@ namespace UnityEngine
             return r;
         }
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            bool found = false;
-            foreach (Component c in m_components.ToArray())
-                if (c is MonoBehaviour && Engine.Send(c, methodName, value)) found = true;
-            if (!found && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
         public static GameObject Find(string name) { return Engine.Find(name); }
     }
 
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+    public enum SendMessageOptions { DontRequireReceiver }
 
     public class Component : Object
     {
@@ -163,10 +150,15 @@ namespace UnityEngine
         public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
         public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>() { return m_gameObject.GetComponentsInChildren<T>(); }
+        public T[] GetComponentsInChildren<T>() { return m_gameObject.GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
 
-        public void SendMessage(string methodName, SendMessageOptions options) { m_gameObject.SendMessage(methodName, null, options); }
+        // a script without the method is passed over (DontRequireReceiver)
+        public void SendMessage(string methodName, SendMessageOptions options)
+        {
+            foreach (Component c in m_gameObject.m_components.ToArray())
+                if (c is MonoBehaviour) Engine.Send(c, methodName, null);
+        }
     }
 
     public class Behaviour : Component
@@ -194,8 +186,6 @@ namespace UnityEngine
         {
             return Engine.StartCoroutine(this, (IEnumerator)Engine.Call(this, methodName, null), methodName);
         }
-        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, routine); }
-        public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, routine); }
         public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
         public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
     }
