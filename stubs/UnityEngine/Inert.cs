@@ -150,7 +150,9 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         public float speed = 1f;
-        public void Play(string stateName) { }
+        // nothing is animated; the state last played is kept
+        public string state;
+        public void Play(string stateName) { state = stateName; }
     }
 
     public class Animation : Behaviour
