@@ -22,6 +22,9 @@ public static class Scenes
             // MainSceneState starts first: it makes the windows the others use.
             new GameObject("MainSceneState").AddComponent<MainSceneState>();
             AddPanels(MainPanels);
+            // The map's places for the daily gold cloud.
+            UICloudsDropItems.vecArray.Add(new Vector3(-120, 300, 0));
+            UICloudsDropItems.vecArray.Add(new Vector3(150, 220, 0));
             new GameObject("SceneSetting").AddComponent<SceneSetting>();
             new GameObject("GameRay").AddComponent<GameRay>();
             BuildMap3D();

@@ -176,7 +176,7 @@ public class MapController : MonoBehaviour
     // The head shows the player's own picture once the social platform has it.
     public void RefreshPlayerHeadIcon()
     {
-        if (m_head == null || LoginManager.Instance == null || !SocialManager.Instance.IsEnable() || !SocialManager.Instance.CurrentPlatform.IsLogin)
+        if (m_head == null || LoginManager.Instance == null || !LoginManager.Instance.IsFullLogin || !SocialManager.Instance.IsEnable() || !SocialManager.Instance.CurrentPlatform.IsLogin)
             return;
         LoginManager.Instance.GetMySelfHeadPhoto(OnGetHeadPhoto);
     }
