@@ -113,6 +113,14 @@ public class MapTests
         Tap(stage4, stage4);
         Assert.Equal(3, map.GetClickedStage());
 
+        // Each tap speeds the windmill up; the fastest turn is kept for its achievement.
+        for (int i = 0; i < 2; i++)
+        {
+            Vector3 mill = camera.WorldToScreenPoint(GameObject.Find("mission01_windmill1").transform.position);
+            Tap(mill, mill);
+        }
+        Assert.Equal(2, SaveDataInJson.Instance.GetInt("WindMillRotationSpeed"));
+
         Tap(new Vector3(320, 480, 0), new Vector3(320, -100000, 0));
         Engine.RunFrames(150);
         Assert.InRange(map.GetCameraTarget().localPosition.z, 3665f, 3666f);
