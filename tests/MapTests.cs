@@ -29,18 +29,7 @@ public class MapTests
         Engine.RunFrames(90);
     }
 
-    static void Tap(Vector3 screen, Vector3 release)
-    {
-        Input.mousePosition = screen;
-        Input.keys.Add(KeyCode.Mouse0);
-        Input.keysDown.Add(KeyCode.Mouse0);
-        Engine.Step();
-        Input.mousePosition = release;
-        Engine.Step();
-        Input.keys.Clear();
-        Input.keysUp.Add(KeyCode.Mouse0);
-        Engine.Step();
-    }
+    static void Tap(Vector3 screen, Vector3 release) { TestWorld.Tap(screen, release); }
 
     // Job 1: Play with one stage open goes through "loading" to "main" and on into stage 1; the
     // level's end brings back the map, and a logout the login scene. Each change saves progress.

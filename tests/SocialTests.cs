@@ -324,7 +324,9 @@ public class SocialTests
         Assert.True(Shown(list.GetChild(1), "Icon") && !Shown(list.GetChild(1), "loading"));
 
         UIFriendIconList3DModule icons = list.GetComponent<UIFriendIconList3DModule>();
-        icons.OnClickFirstHead();
+        // A tap on the first head, through the map, fans the icons out.
+        Vector3 head = GameObject.Find("Camera3D").GetComponent<Camera>().WorldToScreenPoint(list.GetChild(0).GetChild(0).position);
+        TestWorld.Tap(head, head);
         Engine.RunFrames(90);
         Assert.Equal(new Vector3(13f, 0f, 1.5f), list.GetChild(3).localPosition);
         Assert.Equal(new Vector3(0f, 13f, 2f), list.GetChild(4).localPosition);
