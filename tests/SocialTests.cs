@@ -335,6 +335,24 @@ public class SocialTests
         Assert.Equal(new Vector3(0.9f, 0.9f, 1.5f), list.GetChild(3).localPosition);
     }
 
+    // The invite goes to a full login on the map once every 7 days, the first time once more than
+    // 5 stages are open.
+    [Fact]
+    public void InviteIsOfferedOnceAWeek()
+    {
+        Ready(1);
+        LogIn();
+        Map();
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        CapsAppLaugher launcher = CapsAppLaugher.Instance;
+        Assert.False(launcher.checkInvite());
+        GlobalVars.AvailabeStageCount = 6;
+        Assert.True(launcher.checkInvite());
+        Assert.False(launcher.checkInvite());
+        PlayerPrefs.SetString("fbInvite", DateTime.UtcNow.AddDays(-7).ToString());
+        Assert.True(launcher.checkInvite());
+    }
+
     [Fact]
     public void DebugToolsSimulateLoginAndShowTheLog()
     {
