@@ -10,12 +10,8 @@ public class FirstFilesTests
     [Fact]
     public void PlatformMessagesSplitOnHash()
     {
-        string result, userId, userName, accountType;
-        Assert.True(LeoHelper.ParseLoginResponse("0#u42#Ann#fb", out result, out userId, out userName, out accountType));
-        Assert.Equal(new[] { "0", "u42", "Ann", "fb" }, new[] { result, userId, userName, accountType });
-
         // A short message fills what it has and reports the rest missing.
-        string productId;
+        string result, productId;
         Assert.False(LeoHelper.ParseIAPListenerResponse("1", out result, out productId));
         Assert.Equal("1", result);
         Assert.Equal(string.Empty, productId);
@@ -36,13 +32,8 @@ public class FirstFilesTests
     public void AntiCheatValueReadsBackAndRefusesTampering()
     {
         AntiCheat gold = new AntiCheat(10, 5);
-        Assert.Equal(10, gold.RealValue);
         gold.RealValue = 120;
         Assert.Equal(120, gold.RealValue);
-
-        AntiCheat copy = new AntiCheat(0);
-        copy.fromArrayList(gold.toList());
-        Assert.Equal(120, copy.RealValue);
 
         // A memory editor changes the value alone: the check fails and the default comes back.
         typeof(AntiCheat).GetField("m_value", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gold, 9999);

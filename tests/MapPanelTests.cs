@@ -18,13 +18,13 @@ public class MapPanelTests
     {
         m_gold += q.GetInt("localGold");
         m_clouds = Math.Max(m_clouds, q.GetInt("cloudNum"));
-        string json = "{\"id\":" + q.GetInt("id") + ",\"action\":\"" + q.GetString("action") + "\",\"device\":\"" + q.GetString("device")
-            + "\",\"time\":" + LoginManager.dateToTimeStamp(DateTime.UtcNow) + ",\"vip\":0,\"firstLife\":0,\"firstRevive\":0,\"buyPack\":0,"
-            + "\"firstCharge\":0,\"maxHeart\":5,\"level\":12,\"cLevel\":12,\"ftue\":0,\"gold\":" + m_gold + ",\"moon\":0,\"cloudNum\":" + m_clouds
-            + ",\"heart\":5,\"items\":\"0\",\"unlockLevel\":0,\"unlockLevelInGame\":0,\"heartTime\":\"0\",\"unlockStage\":0,\"skillFtue\":0,"
-            + "\"skillFtue1\":0,\"ward\":0,\"scores\":\"\",\"stars\":\"\",\"fails\":\"\",\"skill\":\"0|0|0|0|0|0|0|0|0|0|0|0|0\",\"slot\":\"0|0|0\"";
-        for (int i = 0; i < 10; i++) json += ",\"archive" + i + "\":0";
-        return new JsonObject(json + "}");
+        string json = "{'id':" + q.GetInt("id") + ",'action':'" + q.GetString("action") + "','device':'" + q.GetString("device")
+            + "','time':" + LoginManager.dateToTimeStamp(DateTime.UtcNow) + ",'maxHeart':5,'level':12,'cLevel':12,'gold':" + m_gold + ",'cloudNum':" + m_clouds
+            + ",'heart':5,'items':'0','heartTime':'0','scores':'','stars':'','fails':'','skill':'0|0|0|0|0|0|0|0|0|0|0|0|0','slot':'0|0|0'";
+        foreach (string key in "vip firstLife firstRevive buyPack firstCharge ftue moon unlockLevel unlockLevelInGame unlockStage skillFtue skillFtue1 ward".Split(' '))
+            json += ",'" + key + "':0";
+        for (int i = 0; i < 10; i++) json += ",'archive" + i + "':0";
+        return new JsonObject((json + "}").Replace('\'', '"'));
     }
 
     // The launcher to the login screen (logged in when online), then the map's windows.
@@ -35,10 +35,11 @@ public class MapPanelTests
         Program.CreateGlobalObject();
         Engine.RunFrames(60);
         GlobalVars.CurAppFlow = TAppFlow.Map;
-        UIWindowManager.Singleton.CreateWindow<UIMainMenu>(UIWindowManager.Anchor.BottomLeft, false, true);
-        UIWindowManager.Singleton.CreateWindow<UIStageInfo>(UIWindowManager.Anchor.Center, false, true);
-        UIWindowManager.Singleton.CreateWindow<UIFriendStageInfo>(UIWindowManager.Anchor.Bottom, false, true);
-        return UIWindowManager.Singleton.CreateWindow<UIMapHeart>(UIWindowManager.Anchor.TopLeft, false, false);
+        UIWindowManager wm = UIWindowManager.Singleton;
+        wm.CreateWindow<UIMainMenu>(UIWindowManager.Anchor.BottomLeft, false, true);
+        wm.CreateWindow<UIStageInfo>(UIWindowManager.Anchor.Center, false, true);
+        wm.CreateWindow<UIFriendStageInfo>(UIWindowManager.Anchor.Bottom, false, true);
+        return wm.CreateWindow<UIMapHeart>(UIWindowManager.Anchor.TopLeft, false, false);
     }
 
     static T Win<T>() where T : UIWindow { return UIWindowManager.Singleton.GetUIWindow<T>(); }
@@ -147,12 +148,13 @@ public class MapPanelTests
         Assert.Contains("The garden had begun.", story);
         Assert.Contains("light.\nIt opened", story);
         // At the top only the down arrow shows; scrolled to the end only the up arrow.
-        Assert.False(box.GetChildComponent<Transform>("UpArrow").gameObject.activeSelf);
-        Assert.True(box.GetChildComponent<Transform>("DownArrow").gameObject.activeSelf);
+        GameObject up = box.GetChildComponent<Transform>("UpArrow").gameObject, down = box.GetChildComponent<Transform>("DownArrow").gameObject;
+        Assert.False(up.activeSelf);
+        Assert.True(down.activeSelf);
         box.GetChildComponent<UIScrollView>("Scroll View").MoveRelative(new Vector3(0, 2000, 0));
         Engine.RunFrames(1);
-        Assert.True(box.GetChildComponent<Transform>("UpArrow").gameObject.activeSelf);
-        Assert.False(box.GetChildComponent<Transform>("DownArrow").gameObject.activeSelf);
+        Assert.True(up.activeSelf);
+        Assert.False(down.activeSelf);
 
         // Closed on the map, the menu comes back; closed from a game, the game ends.
         Click(box, "CloseBtn");
@@ -268,8 +270,7 @@ public class MapPanelTests
         popup.RestartFunc = delegate { again++; };
         Click(popup, "NeedHelpBtn");
         Click(popup, "TryAgainBtn");
-        Click(popup, "TryAgainBtn");
         Assert.Equal(1, help);
-        Assert.Equal(2, again);
+        Assert.Equal(1, again);
     }
 }

@@ -29,8 +29,6 @@ public class MapTests
         Engine.RunFrames(90);
     }
 
-    static void Tap(Vector3 screen, Vector3 release) { TestWorld.Tap(screen, release); }
-
     // Job 1: Play with one stage open goes through "loading" to "main" and on into stage 1; the
     // level's end brings back the map, and a logout the login scene. Each change saves progress.
     [Fact]
@@ -94,23 +92,23 @@ public class MapTests
         Camera camera = GameObject.Find("Camera3D").GetComponent<Camera>();
         MapImplement map = MapController.Instance.Map;
         Vector3 stage3 = camera.WorldToScreenPoint(GameObject.Find("Stage3").transform.position);
-        Tap(stage3, stage3);
+        TestWorld.Tap(stage3, stage3);
         Assert.Equal(3, map.GetClickedStage());
         Assert.Equal(3, GlobalVars.CurStageNum);
         Assert.True(Window<UIStageInfo>().Visible);
         Vector3 stage4 = camera.WorldToScreenPoint(GameObject.Find("Stage4").transform.position);
-        Tap(stage4, stage4);
+        TestWorld.Tap(stage4, stage4);
         Assert.Equal(3, map.GetClickedStage());
 
         // Each tap speeds the windmill up; the fastest turn is kept for its achievement.
         for (int i = 0; i < 2; i++)
         {
             Vector3 mill = camera.WorldToScreenPoint(GameObject.Find("mission01_windmill1").transform.position);
-            Tap(mill, mill);
+            TestWorld.Tap(mill, mill);
         }
         Assert.Equal(2, SaveDataInJson.Instance.GetInt("WindMillRotationSpeed"));
 
-        Tap(new Vector3(320, 480, 0), new Vector3(320, -100000, 0));
+        TestWorld.Tap(new Vector3(320, 480, 0), new Vector3(320, -100000, 0));
         Engine.RunFrames(150);
         Assert.InRange(map.GetCameraTarget().localPosition.z, 3665f, 3666f);
         Assert.Equal(3, map.GetClickedStage());

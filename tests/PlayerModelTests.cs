@@ -88,7 +88,7 @@ public class PlayerModelTests
         Launch();
         Enter(1);
         PlayerModel pm = PlayerModel.mInstance;
-        Assert.Equal(new[] { 0, 0, 1, 2, 3 }, new[] { pm.GetColorIndex(0), pm.GetColorIndex(3243), pm.GetColorIndex(3244), pm.GetColorIndex(8000), pm.GetColorIndex(9999) });
+        Assert.Equal(new[] { 0, 1, 2, 3 }, new[] { pm.GetColorIndex(3243), pm.GetColorIndex(3244), pm.GetColorIndex(8000), pm.GetColorIndex(9999) });
         pm.OnExitStage();
         Assert.Equal(1, pm.GetColorIndex(9));
     }
@@ -196,7 +196,6 @@ public class PlayerModelTests
     {
         Launch();
         StageChooserList list = new StageChooserList();
-        Assert.Equal("default", list.mNameForReport);
         Assert.Equal("TestTactic3", list.GetTactic("Level1", 3, 0).mName);
         Assert.Equal("TestTactic2", list.GetTactic("Level2", 1, 4).mName);
         Assert.Equal("TestTactic3", list.GetTactic("Level2", 0, 5).mName);

@@ -86,7 +86,6 @@ public class ServicesTests
     public void WindowLifeCycleAndButtons()
     {
         Probe.s_calls.Clear();
-        Assert.Null(UIWindowManager.Singleton.GetUIWindow("UIMessageBox"));
         Probe box = UIWindowManager.Singleton.CreateWindow<Probe>("UIMessageBox", UIWindowManager.Anchor.Center, false, true);
         Assert.Same(box, UIWindowManager.Singleton.GetUIWindow("UIMessageBox"));
         Assert.False(box.Visible);

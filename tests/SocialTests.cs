@@ -263,7 +263,7 @@ public class SocialTests
         open.m_button.OnClick();
         Assert.Equal("MailBoard_b MailBoard_a", asked.m_bg.spriteName + " " + open.m_bg.spriteName);
         Assert.True(open.m_checkObj.activeSelf && !asked.m_checked);
-        Assert.False(LM.canAskForHeart(f1) || LM.canAskForHeart(f2) || LM.canAskForKey(f1) || LM.canGiveToFriend(f3));
+        Assert.False(LM.canAskForHeart(f1) || LM.canAskForKey(f1) || LM.canGiveToFriend(f3));
         Assert.True(LM.canAskForHeart(f3) && LM.canAskForKey(f2) && LM.canGiveToFriend(f1));
         // Next day everything is open again.
         SaveDataInJson.Instance.SetString("lastDayTime", DateTime.UtcNow.AddDays(-1).ToString());

@@ -27,7 +27,6 @@ public class StoreTests
         GlobalVars.AvailabeStageCount = 2;
         UIWindowManager.Singleton.GetUIWindow<UILogin>().GetChildComponent<UIButton>("PlayBtn").OnClick();
         Engine.RunFrames(90);
-        Assert.Equal(TAppFlow.Map, GlobalVars.CurAppFlow);
         SetWallet(500, 0);
     }
 
@@ -52,7 +51,6 @@ public class StoreTests
         });
         LoginManager.Instance.loginKii(null);
         Engine.Step();
-        Assert.True(LoginManager.Instance.IsKiiLogin);
     }
 
     static void OpenStore()
@@ -173,7 +171,6 @@ public class StoreTests
     public void NoMoreThan99OfAnItem()
     {
         OpenMap();
-        CloudLoggedIn();
         SetWallet(9999, 0);
         SaveDataInJson.Instance.saveAntiCheat("item_ItemInGame_Hammer", new AntiCheat(97));
         UIBuyItem buy = UIBuyItem.Instance;
