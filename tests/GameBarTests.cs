@@ -53,6 +53,36 @@ public class GameBarTests
         Assert.Empty(Engine.Errors.FindAll(e => e.Contains("UIGameBottom")));
     }
 
+    // The girl idles, yawns once 20 s have gone by, cheers at a combo of 3 and goes back to idle.
+    // The wand shows the locked tip before the skills open, and afterwards the skill board.
+    [Fact]
+    public void GirlYawnsAndCheersAndTheWandShowsTheSkillBoard()
+    {
+        UIGameBottom bar = StartLevel(0, 0);
+        SkeletonAnimation girl = Child<SkeletonAnimation>(bar, "girl");
+        // A new one-shot restarts the skeleton (a new state), plays, and idle follows at once.
+        Spine.AnimationState idle = girl.state;
+        Engine.RunFrames(19 * 30);
+        Assert.Same(idle, girl.state);
+        Engine.RunFrames(40);
+        Assert.NotSame(idle, girl.state);
+        Assert.Equal("daiji", girl.state.GetCurrent(0).Animation.Name);
+        bar.OnComboCountChange(3);
+        Assert.Equal("new-huanhu", girl.state.GetCurrent(0).Animation.Name);
+        Engine.Step();
+        Assert.Equal("daiji", girl.state.GetCurrent(0).Animation.Name);
+
+        GlobalVars.SkillToturialUI_m_upgradeLevel = 20;
+        UIButton wand = Child<UIButton>(bar, "ZhangBtn");
+        wand.OnClick();
+        Assert.True(Child<Transform>(bar, "GameSkillTip").gameObject.activeSelf);
+        Assert.False(Child<Transform>(bar, "ZhangBoardAnchor").gameObject.activeSelf);
+        GlobalVars.SkillToturialUI_m_upgradeLevel = 5;
+        wand.OnClick();
+        Assert.True(Child<Transform>(bar, "ZhangBoardAnchor").gameObject.activeSelf);
+        Assert.False(wand.isEnabled);
+    }
+
     // From the login screen's Play into stage 1, as the program joins it: the quit button pauses
     // the level, items wait, and going on lets the empty Resort slot open the buy dialog.
     [Fact]
