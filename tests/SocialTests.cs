@@ -353,6 +353,24 @@ public class SocialTests
         Assert.True(launcher.checkInvite());
     }
 
+    // When the community view closes on the map, another KTPlay user takes the game back to the
+    // login scene; the same user stays.
+    [Fact]
+    public void CommunityUserChangeGoesBackToLogin()
+    {
+        Ready(1);
+        LogIn();
+        Map();
+        KTPlayPlatform kt = (KTPlayPlatform)SocialManager.Instance.CurrentPlatform;
+        kt.OnResponse("{\"event\":\"DID_DISAPPEAR\"}");
+        Engine.RunFrames(60);
+        Assert.Equal("main", Application.loadedLevelName);
+        KTAccountManager.SetLoggedInUser(User(43));
+        kt.OnResponse("{\"event\":\"DID_DISAPPEAR\"}");
+        Engine.RunFrames(60);
+        Assert.Equal("login", Application.loadedLevelName);
+    }
+
     [Fact]
     public void DebugToolsSimulateLoginAndShowTheLog()
     {
