@@ -18,13 +18,7 @@ public class MapPanelTests
     {
         m_gold += q.GetInt("localGold");
         m_clouds = Math.Max(m_clouds, q.GetInt("cloudNum"));
-        string json = "{'id':" + q.GetInt("id") + ",'action':'" + q.GetString("action") + "','device':'" + q.GetString("device")
-            + "','time':" + LoginManager.dateToTimeStamp(DateTime.UtcNow) + ",'maxHeart':5,'level':12,'cLevel':12,'gold':" + m_gold + ",'cloudNum':" + m_clouds
-            + ",'heart':5,'items':'0','heartTime':'0','scores':'','stars':'','fails':'','skill':'0|0|0|0|0|0|0|0|0|0|0|0|0','slot':'0|0|0'";
-        foreach (string key in "vip firstLife firstRevive buyPack firstCharge ftue moon unlockLevel unlockLevelInGame unlockStage skillFtue skillFtue1 ward".Split(' '))
-            json += ",'" + key + "':0";
-        for (int i = 0; i < 10; i++) json += ",'archive" + i + "':0";
-        return new JsonObject((json + "}").Replace('\'', '"'));
+        return TestWorld.SyncUserReply(q, ",'level':12,'cLevel':12,'gold':" + m_gold + ",'cloudNum':" + m_clouds);
     }
 
     // The launcher to the login screen (logged in when online), then the map's windows.

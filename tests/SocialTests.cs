@@ -43,14 +43,8 @@ public class SocialTests
         Kii.SetServerCodeHandler("sync_user_new", delegate(JsonObject a)
         {
             string now = LoginManager.dateToTimeStamp(DateTime.UtcNow).ToString();
-            string r = "{'id':" + a.GetInt("id") + ",'action':'" + a.GetString("action") + "','device':'" + GlobalVars.GetDeviceID() +
-                "','time':'" + now + "','heartTime':'" + now + "','exists':true,'maxHeart':5,'level':3,'cLevel':3,'ftue':1,'heart':2," +
-                "'items':'0','scores':'10|500','stars':'1|2','fails':'0|0','skill':'0|0|0|0|0|0|0|0|0|0|0|0|0','slot':'0|0|0'";
-            foreach (string k in "vip firstLife firstRevive buyPack firstCharge gold cloudNum moon unlockLevel unlockLevelInGame unlockStage skillFtue skillFtue1 ward".Split(' '))
-                r += ",'" + k + "':0";
-            for (int i = 0; i < 10; i++)
-                r += ",'archive" + i + "':0";
-            return J(r + "}");
+            return TestWorld.SyncUserReply(a, ",'device':'" + GlobalVars.GetDeviceID() + "','time':'" + now + "','heartTime':'" + now +
+                "','exists':true,'level':3,'cLevel':3,'ftue':1,'heart':2,'scores':'10|500','stars':'1|2','fails':'0|0'");
         });
         Kii.SetServerCodeHandler("get_friends", delegate(JsonObject a)
         {

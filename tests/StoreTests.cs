@@ -42,12 +42,8 @@ public class StoreTests
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Kii.SetServerCodeHandler("sync_user_new", delegate(JsonObject q)
         {
-            string json = "{'id':" + q.GetInt("id") + ",'action':'login','device':'" + q.GetString("device") + "','time':" + LoginManager.dateToTimeStamp(System.DateTime.UtcNow)
-                + ",'level':" + q.GetInt("level") + ",'cLevel':" + q.GetInt("cLevel") + ",'gold':" + q.GetInt("gold") + ",'moon':" + q.GetInt("moon")
-                + ",'maxHeart':5,'heart':5,'items':'0','heartTime':'0','scores':'','stars':'','fails':'','skill':'0|0|0|0|0|0|0|0|0|0|0|0|0','slot':'0|0|0'";
-            foreach (string key in "vip firstLife firstRevive buyPack firstCharge ftue cloudNum unlockLevel unlockLevelInGame unlockStage skillFtue skillFtue1 ward archive0 archive1 archive2 archive3 archive4 archive5 archive6 archive7 archive8 archive9".Split(' '))
-                json += ",'" + key + "':0";
-            return new JsonObject((json + "}").Replace('\'', '"'));
+            return TestWorld.SyncUserReply(q, ",'action':'login','level':" + q.GetInt("level") + ",'cLevel':" + q.GetInt("cLevel")
+                + ",'gold':" + q.GetInt("gold") + ",'moon':" + q.GetInt("moon"));
         });
         LoginManager.Instance.loginKii(null);
         Engine.Step();
