@@ -26,16 +26,9 @@ public static class Program
         launcher.m_runner = launcher;
         launcher.m_atlas = new AtlasSwitch[0];
         // The launch scene's settings and debug switches, kept with the launcher across loads.
-        AddChild(global, "cheat").AddComponent<CheatManager>();
-        AddChild(global, "ReleaseSetting").AddComponent<ReleaseSetting>();
+        Scenes.Child(global, "cheat").AddComponent<CheatManager>();
+        Scenes.Child(global, "ReleaseSetting").AddComponent<ReleaseSetting>();
         global.SetActive(true);
         return launcher;
-    }
-
-    static GameObject AddChild(GameObject parent, string name)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.parent = parent.transform;
-        return go;
     }
 }

@@ -82,7 +82,7 @@ public static class Scenes
         map.SetActive(true);
     }
 
-    static GameObject Child(GameObject parent, string name)
+    internal static GameObject Child(GameObject parent, string name)
     {
         GameObject go = new GameObject(name);
         go.transform.parent = parent.transform;
