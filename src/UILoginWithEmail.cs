@@ -59,13 +59,11 @@ public class UILoginWithEmail : UIWindow
             else {
                 UIWindowManager.Singleton.GetUIWindow<UIWait>().StartWaitWithParam(5f, Localization.Get("WaitLogin"), (state) =>
                 {
-                    // The login window closes whatever the result; on failure the message is set
-                    // on the hidden window.
-                    HideWindow();
                     Debug.Log("Login with email, result = " + state.ToString());
                     // After a successful login the cloud progress replaces local progress.
                     if (state == KiiState.Success)
                     {
+                        HideWindow();
                         // 直接覆盖本地进度
                         UIWindowManager.Singleton.GetUIWindow<UILogin>().RefreshLoginUI();
                         CloudStore.Instance.DownloadProgressData(() => {
