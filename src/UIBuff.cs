@@ -169,6 +169,7 @@ public class UIBuff : MonoBehaviour {
 		if(item == PurchasedItem.ItemPreGame_AddEatColor){
 			target = m_colorAnchor;
 			m_hasColor = true;
+			m_flyBuffs[i].m_finishCallback = refreshBlock;
 		}else if(item == PurchasedItem.ItemPreGame_AddStepLimit || item == PurchasedItem.ItemPreGame_PlusTime){
 			target = m_stepAnchor;
 			if(item == PurchasedItem.ItemPreGame_AddStepLimit){

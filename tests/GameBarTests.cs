@@ -181,6 +181,15 @@ public class GameBarTests
         Assert.Equal("27", Child<UILabel>(Window<UIGameHead>(), "StepLabel").text);
         Assert.True(GameLogic.Singleton.IsMoveAble());
         Assert.False(GameLogic.Singleton.PauseTime);
+
+        // The next stage with colour in that slot and steps beside it: still 7 steps, not 14.
+        buff.init();
+        GlobalVars.StartStageItem[1] = PurchasedItem.ItemPreGame_AddEatColor;
+        GlobalVars.StartStageItem[2] = PurchasedItem.ItemPreGame_AddStepLimit;
+        foreach (ShowBuffFlag flag in System.Enum.GetValues(typeof(ShowBuffFlag)))
+            buff.setCanShowBuff(flag);
+        Engine.RunFrames(90);
+        Assert.Equal(34, GameLogic.Singleton.PlayingStageData.StepLimit);
     }
 
     [Fact]
