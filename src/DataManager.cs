@@ -44,6 +44,7 @@ public class DataManager
         }
         LoadItems();
         LoadAchives();
+        LoadFog();
     }
 
     void LoadItems()
@@ -86,6 +87,19 @@ public class DataManager
             ftue.m_stage = (int)h["m_stage"];
             ftue.m_text = (string)h["m_text"];
             m_toturialDB.m_unlocks[ftue.m_id] = ftue;
+        }
+    }
+
+    // The map's fog points along the camera path, from the text "FogSettings".
+    void LoadFog()
+    {
+        foreach (Hashtable h in (ArrayList)JSON.JsonDecode(ResourceManager.Singleton.LoadTextFile("FogSettings")))
+        {
+            FogSettingData data = new FogSettingData();
+            data.m_z = Convert.ToSingle(h["m_z"]);
+            data.fog_start = Convert.ToSingle(h["fog_start"]);
+            data.fog_end = Convert.ToSingle(h["fog_end"]);
+            m_fogSettings.mDatas.Add(data);
         }
     }
 

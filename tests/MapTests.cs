@@ -108,9 +108,14 @@ public class MapTests
         }
         Assert.Equal(2, SaveDataInJson.Instance.GetInt("WindMillRotationSpeed"));
 
+        // The fog follows the camera along the map.
+        float fogStart = RenderSettings.fogStartDistance, fogEnd = RenderSettings.fogEndDistance;
         TestWorld.Tap(new Vector3(320, 480, 0), new Vector3(320, -100000, 0));
         Engine.RunFrames(150);
         Assert.InRange(map.GetCameraTarget().localPosition.z, 3665f, 3666f);
+        Assert.NotEqual(fogStart, RenderSettings.fogStartDistance);
+        Assert.NotEqual(fogEnd, RenderSettings.fogEndDistance);
+        Assert.True(RenderSettings.fogStartDistance < RenderSettings.fogEndDistance);
         Assert.Equal(3, map.GetClickedStage());
         Assert.Empty(Engine.Errors.FindAll(e => e.Contains("Exception")));
     }
