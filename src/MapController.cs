@@ -16,6 +16,9 @@ public class MapController : MonoBehaviour
     public Vector3 m_stagePos;
     public Vector3 m_storyStagePos;
     public Vector3 m_stageScale = Vector3.one;
+    // Where a stage's friend icons stand, in the stage button's space: beside it, so that the
+    // heads do not cover the stage's own collider.
+    public Vector3 m_friendIconOffset = new Vector3(1.2f, 0, 0);
     public float m_headMoveTime = 1f;
 
     private Map3D m_map;
@@ -166,7 +169,7 @@ public class MapController : MonoBehaviour
         {
             UIFriendIconList3DModule module = UIFriendIconList3DModule.Create(this);
             module.transform.parent = GetStageBtn(pair.Key);
-            module.transform.localPosition = Vector3.zero;
+            module.transform.localPosition = m_friendIconOffset;
             // Taps on the first icon come back as "FirstFriendIcon3D<index in m_friendIcons>".
             module.SetData(pair.Value, m_friendIcons.Count);
             m_friendIcons.Add(module);

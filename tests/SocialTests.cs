@@ -327,6 +327,12 @@ public class SocialTests
         icons.OnClickFirstHead();
         Engine.RunFrames(90);
         Assert.Equal(new Vector3(0.9f, 0.9f, 1.5f), list.GetChild(3).localPosition);
+
+        // The heads stand beside the stage: a tap on the stage opens its info.
+        Vector3 stage = GameObject.Find("Camera3D").GetComponent<Camera>().WorldToScreenPoint(list.parent.position);
+        TestWorld.Tap(stage, stage);
+        Assert.Equal(2, GlobalVars.CurStageNum);
+        Assert.True(UIWindowManager.Singleton.GetUIWindow<UIStageInfo>().Visible);
     }
 
     // The invite goes to a full login on the map once every 7 days, the first time once more than
