@@ -22,6 +22,13 @@ public class UIStageInfo : UIWindow
         m_stageLabel.text = GlobalVars.CurStageNum.ToString();
     }
 
+    // The friends' score board belongs with the stage info and closes with it.
+    public override void OnHide()
+    {
+        base.OnHide();
+        UIWindowManager.Singleton.GetUIWindow<UIFriendStageInfo>().HideWindow();
+    }
+
     /// <summary>
     /// Pulls the map camera back and brings the main menu back, as the back key does.
     /// </summary>
@@ -45,7 +52,6 @@ public class UIStageInfo : UIWindow
             noHeartsUI.ShowWindow();
             return;
         }
-        UIWindowManager.Singleton.GetUIWindow<UIFriendStageInfo>().HideWindow();
         GlobalVars.CurAppFlow = TAppFlow.Game;
         CapsApplication.Singleton.StartCoroutine(CapsAppLaugher.Instance.StartGame());
     }

@@ -62,17 +62,19 @@ public class MapTests
         Assert.Empty(Engine.Errors.FindAll(e => e.Contains("Exception")));
     }
 
-    // Job 2: the map scene's windows; the back key closes the open stage info, then asks to quit,
-    // then takes the question back.
+    // Job 2: the map scene's windows; the back key closes the open stage info (and the friends'
+    // board with it), then asks to quit, then takes the question back.
     [Fact]
     public void BackKeyClosesThePopupElseAsksToQuit()
     {
         Play(5);
         Assert.Equal(TAppFlow.Map, GlobalVars.CurAppFlow);
         Assert.True(Window<UIStageInfo>().Visible);
+        Assert.True(Window<UIFriendStageInfo>().Visible);
         Input.keysUp.Add(KeyCode.Escape);
         Engine.Step();
         Assert.False(Window<UIStageInfo>().Visible);
+        Assert.False(Window<UIFriendStageInfo>().Visible);
         Assert.True(Window<UIMainMenu>().Visible);
         Assert.False(Window<UIQuitConfirm>().Visible);
         Input.keysUp.Add(KeyCode.Escape);
