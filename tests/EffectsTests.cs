@@ -75,6 +75,38 @@ public class EffectsTests
         Assert.Equal(new Vector3(25, -30, 5), go.transform.localPosition);
     }
 
+    // The background's layer editor, drawn with OnGUI once switched on: a layer's button chooses
+    // it, its width is typed in and its invert flipped; close switches the editor off.
+    [Fact]
+    public void LayerEditorTunesTheChosenLayer()
+    {
+        GameObject bg = new GameObject("BG");
+        bg.AddComponent<BGCheat>();
+        MoveWithGravity[] layers = new MoveWithGravity[2];
+        for (int i = 0; i < 2; i++)
+        {
+            GameObject layer = new GameObject("Layer" + i);
+            layer.transform.parent = bg.transform;
+            layers[i] = layer.AddComponent<MoveWithGravity>();
+        }
+        BGCheat.m_isUse = true;
+        BGCheat.refresh();
+        GUI.pressed.Add("Layer1");
+        GUI.typed["width"] = "40";
+        GUI.flipped.Add("invert");
+        Engine.Step();
+        Assert.Equal(40f, layers[1].Width);
+        Assert.True(layers[1].bInvert);
+        Assert.Equal(100f, layers[0].Width);
+        Engine.Step();
+        Assert.Equal(40f, layers[1].Width);
+        Assert.True(layers[1].bInvert);
+
+        GUI.pressed.Add("close");
+        Engine.Step();
+        Assert.False(BGCheat.m_isUse);
+    }
+
     // TweenerData set up on a label's alpha tween (x of from/to) and on its scale tween: after the
     // delay they run over the duration; the label's glow alpha follows at 0.6 of it, glow colour kept.
     [Fact]

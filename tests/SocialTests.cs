@@ -402,5 +402,9 @@ public class SocialTests
         Debug.Log("shown");
         string info = (string)typeof(KTInfoWindow).GetField("s_info", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
         Assert.Equal("\nshown\nThe info display here!", info);
+        // Its window's X button hides it.
+        GUI.pressed.Add("X");
+        Engine.Step();
+        Assert.False(KTInfoWindow.m_isVisible);
     }
 }

@@ -31,7 +31,7 @@ namespace UnityEngine
             }
             s_objects.Clear(); s_toDestroy.Clear(); s_coroutines.Clear();
             PlayerPrefs.DeleteAll();
-            Input.Reset();
+            Input.Reset(); GUI.Reset();
             Resources.s_cache.Clear();
             Application.loadedLevelName = ""; s_loads.Clear(); s_quit = false;
             Time.time = Time.deltaTime = Time.unscaledDeltaTime = Time.realtimeSinceStartup = s_fixedTime = 0f;
@@ -65,6 +65,8 @@ namespace UnityEngine
             Broadcast("Update", null, true);
             RunCoroutines(false);
             Broadcast("LateUpdate", null, true);
+            Broadcast("OnGUI", null, true);
+            GUI.Reset();
             RunCoroutines(true);
             Object[] dead = s_toDestroy.ToArray();
             s_toDestroy.Clear();

@@ -181,17 +181,29 @@ namespace UnityEngine
     }
 
     // draws nothing; buttons are never pressed
+    // Nothing is drawn. As Input answers keys, a run sets for one frame's OnGUI the buttons pressed
+    // and the toggles flipped (by their text) and the text typed into a field (by the label drawn
+    // just before the field); Engine clears them after OnGUI.
     public static class GUI
     {
         public delegate void WindowFunction(int id);
         public static Color contentColor = Color.white;
         public static GUISkin skin = new GUISkin();
-        public static bool Button(Rect position, string text) { return false; }
-        public static void Label(Rect position, string text) { }
-        public static string TextField(Rect position, string text) { return text; }
+        public static List<string> pressed = new List<string>(), flipped = new List<string>();
+        public static Dictionary<string, string> typed = new Dictionary<string, string>();
+        static string s_label;
+
+        internal static void Reset() { pressed.Clear(); flipped.Clear(); typed.Clear(); s_label = null; }
+        public static bool Button(Rect position, string text) { return pressed.Contains(text); }
+        public static void Label(Rect position, string text) { s_label = text; }
+        public static string TextField(Rect position, string text)
+        {
+            string t;
+            return s_label != null && typed.TryGetValue(s_label, out t) ? t : text;
+        }
         public static string TextArea(Rect position, string text, GUIStyle style) { return text; }
-        public static bool Toggle(Rect position, bool value, string text) { return value; }
-        public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { return clientRect; }
+        public static bool Toggle(Rect position, bool value, string text) { return flipped.Contains(text) ? !value : value; }
+        public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { func(id); return clientRect; }
         public static void DragWindow(Rect position) { }
     }
 }
