@@ -2,8 +2,9 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// The map's mail: hearts friends sent and hearts they ask for. Accept takes every sent heart and
-/// answers every ask with a heart, then clears those requests.
+/// The map's mail: hearts friends sent and hearts and keys they ask for. Accept takes every sent
+/// heart, answers every heart ask with a heart and every key ask with that stage's key, then
+/// clears those requests.
 /// </summary>
 public class UIMailPanel : MonoBehaviour
 {
@@ -22,7 +23,7 @@ public class UIMailPanel : MonoBehaviour
     {
         gameObject.SetActive(true);
         m_receiveNum.text = LoginManager.Instance.ReceiveHeart.Count.ToString();
-        m_askNum.text = LoginManager.Instance.AskHeartRequst.Count.ToString();
+        m_askNum.text = (LoginManager.Instance.AskHeartRequst.Count + LoginManager.Instance.AskKeyRequest.Count).ToString();
     }
 
     void onAccept()
@@ -41,8 +42,13 @@ public class UIMailPanel : MonoBehaviour
             }
             LoginManager.Instance.receiveHeart(r);
         }
-        LoginManager.Instance.refreshRequset();
-        UIWindowManager.Singleton.GetUIWindow<UIMapHeart>().setMailNumber(LoginManager.Instance.AskHeartRequst.Count + LoginManager.Instance.ReceiveHeart.Count);
+        // askKey_<stage> is answered with the key <stage>.
+        foreach (SocialRequest r in new List<SocialRequest>(LoginManager.Instance.AskKeyRequest.Values))
+        {
+            LoginManager.Instance.giveKey(LoginManager.Instance.getFriendByID(r.m_fromId), r.m_idType.Substring(LoginManager.ASK_KEY.Length));
+            LoginManager.Instance.receiveHeart(r);
+        }
+        UIWindowManager.Singleton.GetUIWindow<UIMapHeart>().onGetFriendsRequest();
         hide();
     }
 

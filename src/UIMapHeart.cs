@@ -750,7 +750,7 @@ public class UIMapHeart : UIWindow
         LoginManager.Instance.refreshRequset();
 
         m_mailNum.gameObject.SetActive( true );
-        m_mailNum.setNum( LoginManager.Instance.AskHeartRequst.Count + LoginManager.Instance.ReceiveHeart.Count );
+        m_mailNum.setNum( LoginManager.Instance.AskHeartRequst.Count + LoginManager.Instance.ReceiveHeart.Count + LoginManager.Instance.AskKeyRequest.Count );
     }
 
     //---------------------------------------------------------

@@ -21,6 +21,11 @@ public class UINoMoreHearts : UIWindow
             // A count of 0 asks the server to refill up to the heart cap.
             UIBuyConnect.Instance.show("heart", "heart", 0, onBuy, 0, m_isDiscount);
         });
+        // Friends are asked for hearts in the ask panel, which comes back here when it closes.
+        AddChildComponentMouseClick("AskBtn", () => {
+            HideWindow();
+            UIAskFriends.Instance.show(AskFrinedType.heart, ShowWindow);
+        });
     }
 
     void onBuy(bool success)

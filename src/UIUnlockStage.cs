@@ -17,4 +17,12 @@ public class UIUnlockStage : ScenePanel<UIUnlockStage>
         onClose();
         m_searchPanel.show(GlobalVars.m_unlockData.m_unlockItemNum);
     }
+
+    // The ask button (wired in the view): friends are asked for this chapter's key in the ask
+    // panel, which comes back here when it closes.
+    public void onClickAsk()
+    {
+        onClose();
+        UIAskFriends.Instance.show(AskFrinedType.key, show);
+    }
 }

@@ -211,21 +211,6 @@ public class SocialTests
         Assert.False(LM.canGiveToFriend(LM.getFriendByID("ktplay1")));
     }
 
-    static UIFriendCell Cell(SocialUser user)
-    {
-        GameObject go = new GameObject("cell");
-        go.SetActive(false);
-        UIFriendCell cell = go.AddComponent<UIFriendCell>();
-        cell.m_bg = go.AddComponent<UISprite>();
-        cell.m_icon = go.AddComponent<UITexture>();
-        cell.m_name = go.AddComponent<UILabel>();
-        cell.m_button = go.AddComponent<UIButton>();
-        cell.m_checkObj = new GameObject("check");
-        go.SetActive(true);
-        cell.setup(user, AskFrinedType.heart);
-        return cell;
-    }
-
     [Fact]
     public void AskingAndGivingIsOncePerFriendAndDay()
     {
@@ -251,12 +236,6 @@ public class SocialTests
         // The answered asks are saved for the day.
         Assert.Equal("ktplay1,ktplay2, ktplay1,", SaveDataInJson.Instance.GetString("ask_heart_friends") + " " + SaveDataInJson.Instance.GetString("ask_key_friends"));
         LM.checkDay();
-        // The ask list's cells: a friend asked today is greyed and cannot be picked.
-        UIFriendCell asked = Cell(f1), open = Cell(f3);
-        asked.m_button.OnClick();
-        open.m_button.OnClick();
-        Assert.Equal("MailBoard_b MailBoard_a", asked.m_bg.spriteName + " " + open.m_bg.spriteName);
-        Assert.True(open.m_checkObj.activeSelf && !asked.m_checked);
         Assert.False(LM.canAskForHeart(f1) || LM.canAskForKey(f1) || LM.canGiveToFriend(f3));
         Assert.True(LM.canAskForHeart(f3) && LM.canAskForKey(f2) && LM.canGiveToFriend(f1));
         // Next day everything is open again.
@@ -282,22 +261,70 @@ public class SocialTests
         Map();
         // The map's heart bar fetches the requests once: doubles and stale or unknown ones are deleted.
         UIMapHeart bar = UIWindowManager.Singleton.GetUIWindow<UIMapHeart>();
-        Assert.Equal("2", bar.GetChildComponent<UILabel>("mailnum").text);
+        Assert.Equal("3", bar.GetChildComponent<UILabel>("mailnum").text);
         Assert.Equal(new[] { "delete r3", "delete r6", "delete r7" }, m_sent.FindAll(x => x.StartsWith("delete")).ToArray());
         Assert.Equal("r1 r2 r4 r5", LM.ReceiveHeart["ktplay1"].m_requestId + " " + LM.AskHeartRequst["ktplay2"].m_requestId + " " +
             LM.AskKeyRequest["ktplay3askKey_3"].m_requestId + " " + LM.GiveKeyRequest["ktplay2"].m_requestId);
 
-        // Accept: friend 1's heart is taken, friend 2 gets one back, and both requests go.
+        // Accept: friend 1's heart is taken, friend 2 gets one back, friend 3 gets the key to stage
+        // 3, and the three requests go.
         m_sent.Clear();
         int hearts = GlobalVars.HeartCount;
         bar.GetChildComponent<UIButton>("mailBtn").OnClick();
         bar.GetChildComponent<UIButton>("AcceptBtn").OnClick();
         Engine.Step();
         Assert.Equal(hearts + 1, GlobalVars.HeartCount);
-        Assert.Equal(new[] { "delete r1", "giveheart ktplay2", "delete r2" }, m_sent.ToArray());
+        Assert.Equal(new[] { "delete r1", "giveheart ktplay2", "delete r2", "giveKey_3 ktplay3", "delete r4" }, m_sent.ToArray());
         Assert.Empty(LM.ReceiveHeart);
         Assert.Empty(LM.AskHeartRequst);
+        Assert.Empty(LM.AskKeyRequest);
         Assert.Equal("0", bar.GetChildComponent<UILabel>("mailnum").text);
+    }
+
+    // Out of hearts, two friends are asked at once from the ask panel, and are grey for the day;
+    // keys are asked from the unlock panel. (A friend's key ask is answered from the mail above.)
+    [Fact]
+    public void FriendsAreAskedForHeartsAndKeys()
+    {
+        Ready(3);
+        LogIn();
+        Map();
+        UIMapHeart bar = UIWindowManager.Singleton.GetUIWindow<UIMapHeart>();
+        m_sent.Clear();
+
+        UINoMoreHearts noHearts = UIWindowManager.Singleton.GetUIWindow<UINoMoreHearts>();
+        UIAskFriends ask = UIAskFriends.Instance;
+        bar.GetChildComponent<UIButton>("HeartBtn").OnClick();
+        noHearts.GetChildComponent<UIButton>("AskBtn").OnClick();
+        Assert.False(noHearts.Visible);
+        UIFriendCell[] cells = ask.m_grid.GetComponentsInChildren<UIFriendCell>();
+        Assert.Equal("n1 n2 n3", cells[0].m_name.text + " " + cells[1].m_name.text + " " + cells[2].m_name.text);
+        cells[0].m_button.OnClick();
+        cells[1].m_button.OnClick();
+        ask.m_sendBtn.OnClick();
+        Engine.RunFrames(5);
+        Assert.Equal(new[] { "askheart ktplay1,ktplay2" }, m_sent.ToArray());
+        Assert.False(ask.IsShow);
+        Assert.True(noHearts.Visible);
+
+        noHearts.GetChildComponent<UIButton>("AskBtn").OnClick();
+        Engine.Step();
+        cells = ask.m_grid.GetComponentsInChildren<UIFriendCell>();
+        Assert.Equal(3, cells.Length);
+        cells[0].m_button.OnClick();
+        Assert.Equal("MailBoard_b", cells[0].m_bg.spriteName);
+        Assert.False(cells[0].m_checkObj.activeSelf);
+        ask.m_closeBtn.OnClick();
+        Assert.True(noHearts.Visible);
+
+        m_sent.Clear();
+        UIUnlockStage.Instance.show();
+        UIUnlockStage.Instance.transform.Find("Anchor/AskBtn").GetComponent<UIButton>().OnClick();
+        ask.m_selectAllBtn.OnClick();
+        ask.m_sendBtn.OnClick();
+        Engine.RunFrames(5);
+        Assert.Equal(new[] { "askKey_" + GlobalVars.CurStageNum + " ktplay1,ktplay2,ktplay3" }, m_sent.ToArray());
+        Assert.True(UIUnlockStage.Instance.IsShow);
     }
 
     [Fact]
