@@ -180,7 +180,6 @@ namespace UnityEngine
         public GUIStyle textArea = new GUIStyle();
     }
 
-    // draws nothing; buttons are never pressed
     // Nothing is drawn. As Input answers keys, a run sets for one frame's OnGUI the buttons pressed
     // and the toggles flipped (by their text) and the text typed into a field (by the label drawn
     // just before the field); Engine clears them after OnGUI.
