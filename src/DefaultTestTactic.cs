@@ -60,12 +60,13 @@ public class DefaultTestTactic
     /// <summary>
     /// Picks the breakpoint segment that contains process and loads its two columns as begin/end
     /// bounds. If no segment matches, index stays 0. Example: breakpoints 0,0.5,1 and process 0.7
-    /// give index 1, which uses columns 1 and 2.
+    /// give index 1, which uses columns 1 and 2. Returns the place of process inside that segment
+    /// (0.4 in the example).
     /// </summary>
-    private void RefreshProcess(float process)
+    private float RefreshProcess(float process)
     {
         if (null == mProcess || mProcess.Length < 2)
-            return;
+            return process;
         int index = 0;
         for (int i = 0; i < mProcess.Length - 1; i++)
         {
@@ -84,6 +85,7 @@ public class DefaultTestTactic
                      Get_ve_min(index) + "," + Get_ve_min(index + 1),
                      Get_ve_max(index) + "," + Get_ve_max(index + 1),
                      Get_vve_min(index) + "," + Get_vve_min(index + 1));
+        return (process - mProcess[index]) / (mProcess[index + 1] - mProcess[index]);
     }
     private String Get_h_max(int index)
     {
@@ -278,13 +280,13 @@ public class DefaultTestTactic
 
     private void RefreshRange(float target_complete_process)
     {
-        RefreshProcess(target_complete_process);
+        float segment_process = RefreshProcess(target_complete_process);
         for (int i = 0; i < mRanges.Length; ++i)
         {
-            // The blend uses the overall process, not the position inside the segment, and
-            // Mathf.Lerp clamps it to 0..1. Example: begin 2, end 4, process 0.7 gives 3.4.
-            mRanges[i].min = Mathf.Lerp(mRangesBegin[i].min, mRangesEnd[i].min, target_complete_process);
-            mRanges[i].max = Mathf.Lerp(mRangesBegin[i].max, mRangesEnd[i].max, target_complete_process);
+            // The blend uses the position inside the segment, and Mathf.Lerp clamps it to 0..1.
+            // Example: begin 2, end 4, position 0.4 gives 2.8.
+            mRanges[i].min = Mathf.Lerp(mRangesBegin[i].min, mRangesEnd[i].min, segment_process);
+            mRanges[i].max = Mathf.Lerp(mRangesBegin[i].max, mRangesEnd[i].max, segment_process);
         }
     }
     //难度评估

@@ -175,9 +175,9 @@ public class PlayerTactic {
     /// Finds the segment [p[i], p[i+1]] that holds process, falling back to segment 0, and loads
     /// that segment's start and end bounds.
     /// </summary>
-    private void UpdateSegment(float process) {
+    private float UpdateSegment(float process) {
         if (mProgressPoints == null || mProgressPoints.Length < 2) {
-            return;
+            return process;
         }
         int index = 0;
         for (int i = 0; i < mProgressPoints.Length - 1; i++) {
@@ -189,6 +189,7 @@ public class PlayerTactic {
         SetSegmentRanges(Get_n_max(index) + "," + Get_n_max(index + 1), Get_e_min(index) + "," + Get_e_min(index + 1)
             , Get_e_max(index) + "," + Get_e_max(index + 1), Get_ve_min(index) + "," + Get_ve_min(index + 1)
             , Get_ve_max(index) + "," + Get_ve_max(index + 1), Get_vve_min(index) + "," + Get_vve_min(index + 1));
+        return (process - mProgressPoints[index]) / (mProgressPoints[index + 1] - mProgressPoints[index]);
     }
     private string Get_n_max(int index) {
         if (index < n_max.Length) {
@@ -354,14 +355,13 @@ public class PlayerTactic {
     }
 
     /// <summary>
-    /// Lerp uses the overall progress, not the position within the segment, and Mathf.Lerp clamps t
-    /// to 0..1.
+    /// Lerp uses the position within the segment, and Mathf.Lerp clamps t to 0..1.
     /// </summary>
     private void UpdateRanges(float progress) {
-        UpdateSegment(progress);
+        float segmentProgress = UpdateSegment(progress);
         for (int i = 0; i < mRange.Length; ++i) {
-            mRange[i].min = UnityEngine.Mathf.Lerp(mRangeBegin[i].min, mRangeEnd[i].min, progress);
-            mRange[i].max = UnityEngine.Mathf.Lerp(mRangeBegin[i].max, mRangeEnd[i].max, progress);
+            mRange[i].min = UnityEngine.Mathf.Lerp(mRangeBegin[i].min, mRangeEnd[i].min, segmentProgress);
+            mRange[i].max = UnityEngine.Mathf.Lerp(mRangeBegin[i].max, mRangeEnd[i].max, segmentProgress);
         }
     }
 

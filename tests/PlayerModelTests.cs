@@ -109,6 +109,20 @@ public class PlayerModelTests
         Assert.Equal(1, PlayerModel.mInstance.GetColorIndex(3000));
     }
 
+    // Three breakpoints: at 0.75 of the steps, halfway through the second segment, Normal's min
+    // is halfway from -1 to -0.6, so -0.75 behind stays Normal.
+    [Fact]
+    public void RangesBlendByThePlaceInsideTheirSegment()
+    {
+        SaveLMN(0f, "3,4", "2", "4");
+        Launch();
+        Enter(1);
+        PlayerModel.mInstance.mTactic.ReadRange("NaN", "NaN", "NaN", "-1,-1,-0.6", "NaN", "NaN", "NaN", "NaN", "0,0.5,1");
+        GameLogic.Singleton.PlayingStageData.StepLimit = 5;
+        PlayerModel.mInstance.mTactic.RefreshDifficultyType();
+        Assert.Equal(DifficultyType.Normal, PlayerModel.mInstance.mDifficultyType);
+    }
+
     // A fail with 75% of the steps used counts for its tactic and in LMN; the first clear of the
     // farthest stage moves LMN on to Level2 (its lists 4 and 3), folds this level's spend into the
     // history and starts the tactic figures over.
