@@ -111,7 +111,7 @@ public class LMN
 			
 			int _l	=	int.Parse(array[0]);
 			int _m	=	int.Parse(array[1]);
-			float _n =	float.Parse(array[2]);
+			float _n =	float.Parse(array[2], System.Globalization.CultureInfo.InvariantCulture);
 			bool is_jump	=	array[3] == "1";
 			TacticList failList	=	ParseTacticList(array[4]);
 			TacticList passList =	ParseTacticList(array[5]);
@@ -151,12 +151,12 @@ public class LMN
 			if(array[0]=="NaN")
 				dv_data.min	=	float.MinValue;
 			else
-				dv_data.min	=	float.Parse(array[0]);
+				dv_data.min	=	float.Parse(array[0], System.Globalization.CultureInfo.InvariantCulture);
 			
 			if(array[1]=="NaN")
 				dv_data.max	=	float.MaxValue;
 			else
-				dv_data.max	=	float.Parse(array[1]);
+				dv_data.max	=	float.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
 			dv_data.dv	=	int.Parse(array[2]);
 			
 			mDVList.Add(dv_data);

@@ -135,7 +135,7 @@ public class PlayerModel
 
         public string ToString()
         {
-            return game_count.ToString() + "," + rest_rate_count + "," + rest_rate;
+            return game_count.ToString() + "," + rest_rate_count + "," + rest_rate.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
     }
     private Dictionary<int, GATacticData> mGATacticFailCount = new Dictionary<int, GATacticData>();
@@ -162,7 +162,7 @@ public class PlayerModel
             string[] fields = r.Split(',');
             // Add, not indexer: this assumes the dictionary is empty, so loading twice in one
             // session throws on the first repeated key.
-            mGATacticFailCount.Add(int.Parse(fields[0]), new GATacticData(int.Parse(fields[1]), int.Parse(fields[2]), float.Parse(fields[3])));
+            mGATacticFailCount.Add(int.Parse(fields[0]), new GATacticData(int.Parse(fields[1]), int.Parse(fields[2]), float.Parse(fields[3], System.Globalization.CultureInfo.InvariantCulture)));
         }
     }
 

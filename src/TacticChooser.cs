@@ -271,9 +271,9 @@ public class TacticChooser
 				string elem	=	array[i];
 				string[] ary_elem	=	elem.Split(',');
 				if(ary_elem.Length==3)
-					mComebackList[i].Modify(float.Parse(ary_elem[0]),float.Parse(ary_elem[1]),float.Parse(ary_elem[2]));
+					mComebackList[i].Modify(float.Parse(ary_elem[0], System.Globalization.CultureInfo.InvariantCulture),float.Parse(ary_elem[1], System.Globalization.CultureInfo.InvariantCulture),float.Parse(ary_elem[2], System.Globalization.CultureInfo.InvariantCulture));
 				else if (ary_elem.Length==2)
-					mComebackList[i].Modify(float.Parse(ary_elem[0]),float.Parse(ary_elem[1]));
+					mComebackList[i].Modify(float.Parse(ary_elem[0], System.Globalization.CultureInfo.InvariantCulture),float.Parse(ary_elem[1], System.Globalization.CultureInfo.InvariantCulture));
 			}
 		}
 		if(fail_modify!="null" && !string.IsNullOrEmpty(fail_modify))

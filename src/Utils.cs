@@ -66,7 +66,7 @@ public class Utils {
         float[] tfloat = new float[ss.Length];
         for(int i=0; i<ss.Length; i++)
         {
-            tfloat[i] = float.Parse(ss[i]);
+            tfloat[i] = float.Parse(ss[i], System.Globalization.CultureInfo.InvariantCulture);
         }
         return tfloat;
     }

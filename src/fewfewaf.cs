@@ -68,7 +68,7 @@ public class PlayerModelManager {
         /// </summary>
         public string ToString()
         {
-            return game_count.ToString() + "," + rest_rate_count + "," + rest_rate;
+            return game_count.ToString() + "," + rest_rate_count + "," + rest_rate.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 
@@ -193,7 +193,7 @@ public class PlayerModelManager {
             foreach (string count in counts)
             {
                 string[] values = count.Split(new char[1] { ',' });
-                mGATacticFailCount.Add(int.Parse(values[0]), new GATacticData(int.Parse(values[1]), int.Parse(values[2]), float.Parse(values[3])));
+                mGATacticFailCount.Add(int.Parse(values[0]), new GATacticData(int.Parse(values[1]), int.Parse(values[2]), float.Parse(values[3], System.Globalization.CultureInfo.InvariantCulture)));
             }
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using JsonOrg;
 using KiiCorp.Cloud.Storage;
 using UnityEngine;
@@ -153,6 +154,26 @@ public class PlayerModelTests
         Assert.Equal("2,0,0,0", PlayerPrefs.GetString("GA_TACTIC_FAILCOUNT"));
         Assert.Equal(1, PlayerPrefs.GetInt("PayHistory"));
         Assert.Equal(0, PlayerPrefs.GetInt("PaidInThisLevel"));
+    }
+
+    // On a device whose decimals take a comma the fail mean is kept with a point and read back
+    // whole: a mean of 0.5 and a fail with all the jelly left give 0.75.
+    [Fact]
+    public void FailMeansKeepTheirFractionsOnACommaDevice()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            SaveLMN(0f, "3,4", "2", "4");
+            PlayerPrefs.SetString("GA_TACTIC_FAILCOUNT", "2,1,1,0.5");
+            Launch();
+            Enter(1);
+            GameLogic.Singleton.PlayingStageData.StepLimit = 5;
+            PlayerModel.mInstance.OnStageFail();
+            Assert.Equal("2,2,2,0.75", PlayerPrefs.GetString("GA_TACTIC_FAILCOUNT"));
+        }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 
     // A heart bought from the server is a valid buy: on Level2 (N 2) the target drops to 2 - 3N
