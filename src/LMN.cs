@@ -305,6 +305,7 @@ public class LMN
 		{
 			mEFx.Clear();
 			mFx	=	0;
+			Save();
 			return;
 		}
 		else

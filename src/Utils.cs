@@ -87,9 +87,8 @@ public class Utils {
         if (text == null)
             text = UnityEngine.Resources.Load("Config/" + path ) as TextAsset;
 
-        // Removing "\n" before splitting on "\r" handles CRLF files; LF-only files come back as
-        // one line.
-        string txt = text.text.Replace("\n", string.Empty);
+        // CRLF and LF-only line ends both become "\r" before splitting on "\r".
+        string txt = text.text.Replace("\r\n", "\r").Replace('\n', '\r');
         return txt.Split('\r');
     }
 
@@ -190,13 +189,12 @@ public class Utils {
 
     public static int[] GetPlayerPrefsIntArray(string key)
     {
-        // Returns null for a missing key, but an empty stored array reads back as "" and makes
-        // ParseIntArray throw.
+        // Returns null for a missing key; an empty stored array reads back as "", an empty array.
         if (!PlayerPrefs.HasKey(key))
             return null;
 
         string ss = PlayerPrefs.GetString(key);
-        return Utils.ParseIntArray(ss.Split(','));
+        return Utils.ParseIntArray(ss.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
     }
 
     public static string ArrayToString<T>(T[] array)

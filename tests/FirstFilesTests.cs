@@ -40,6 +40,16 @@ public class FirstFilesTests
         Assert.Equal(15, gold.RealValue);
     }
 
+    // An int array kept in the prefs reads back as stored, an empty one too.
+    [Fact]
+    public void PrefsIntArraysReadBackAsStored()
+    {
+        Utils.SetPlayerPerfsIntArray("a", new[] { 1, 2 });
+        Utils.SetPlayerPerfsIntArray("b", new int[0]);
+        Assert.Equal(new[] { 1, 2 }, Utils.GetPlayerPrefsIntArray("a"));
+        Assert.Empty(Utils.GetPlayerPrefsIntArray("b"));
+    }
+
     [Fact]
     public void TacticListQueuesAndKeepsTheLast()
     {
