@@ -39,11 +39,9 @@ public class LevelsExpSPConfig {
             string[] tmps = str.Split(' ');
             string[] vals = new string[2];
             int j = 0;
-            for (int i = 0; i < tmps.Length; i++) {
+            for (int i = 0; i < tmps.Length && j < vals.Length; i++) {
                 if (string.IsNullOrEmpty(tmps[i]) || tmps[i] == " ")
                     continue;
-                // A row with more than two non-empty fields throws here, outside the try, which
-                // stops the rest of the load.
                 vals[j] = tmps[i];
                 j++;
             }
