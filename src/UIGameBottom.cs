@@ -110,7 +110,7 @@ public class UIGameBottom : UIWindow
             {
                 UserOrBuyItem(PurchasedItem.ItemInGame_TimeStoper);
             }
-            else if (GlobalVars.CurStageData.ChocolateCount > 0 && !GameLogic.Singleton.IsStopingChocoGrowItem)
+            else if (GlobalVars.CurStageData.TimeLimit <= 0 && GlobalVars.CurStageData.ChocolateCount > 0 && !GameLogic.Singleton.IsStopingChocoGrowItem)
             {
                 UserOrBuyItem(PurchasedItem.ItemInGame_ChocoStoper);
             }

@@ -126,6 +126,12 @@ public class GameBarTests
         Window<UIPurchaseNoTarget>().HideWindow();
         GlobalVars.UsingItem = PurchasedItem.None;
         GameLogic.Singleton.IsUsingStopTimeItem = true;
+        // Chocolate on the timed stage too: a press while the stopper runs uses nothing.
+        ((System.Collections.IList)typeof(StageData).GetField("m_grids", BindingFlags.NonPublic | BindingFlags.Instance)
+            .GetValue(GlobalVars.CurStageData)).Add(new int[] { 0, 0, (int)GridFlag.Chocolate, 0 });
+        SaveDataInJson.Instance.saveAntiCheat("item_ItemInGame_ChocoStoper", new AntiCheat(1));
+        bar.m_itemBtn[2].OnClick();
+        Assert.Equal(PurchasedItem.None, GlobalVars.UsingItem);
         bar.UpdateItemButtons();
         UISprite coolDown = Child<UISprite>(bar, "CoolDown3");
         Assert.True(coolDown.gameObject.activeSelf);
