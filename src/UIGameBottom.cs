@@ -564,6 +564,7 @@ public class UIGameBottom : UIWindow
                 if (Application.internetReachability == NetworkReachability.NotReachable)
                 {
                     UIBuyConnect.Instance.showNoNet();
+                    GlobalVars.UsingItem = PurchasedItem.None;
                     return;
                 }
                 else
