@@ -318,6 +318,7 @@ public class UIBuyItem : MonoBehaviour {
 	}
 
 	public void onBuyGoldBySms(object [] datas){
+		m_resumeTime = true;
 		UIBuyConnect.Instance.show(m_item.m_texture, m_item.m_id, m_currentNum, onRefresh);
 	}
 
@@ -385,6 +386,7 @@ public class UIBuyItem : MonoBehaviour {
 			SaveDataInJson.Instance.SaveFile("ArkEncodingData");//存储到本地  防止作弊
 			GlobalVars.OnPurchaseFunc();
 			// After the coins are added, the original item purchase continues with the same count.
+			m_resumeTime = true;
 			UIBuyConnect.Instance.show(m_item.m_texture, m_item.m_id, m_currentNum, onRefresh);
 		}
 	}

@@ -141,6 +141,29 @@ public class StoreTests
         Assert.Equal(1f, Time.timeScale);
     }
 
+    // Short of gold with the SMS gray pay open: the SMS pack pays the rest, the item is bought
+    // and the game time runs again.
+    [Fact]
+    public void AGrayPaidPurchaseResumesTheGame()
+    {
+        PaySdk().SetFunctionOpen("function_gray_pay+open");
+        OpenMap();
+        CloudLoggedIn();
+        SetWallet(30, 0);
+        Kii.SetServerCodeHandler("buy_item_new", delegate(JsonObject a)
+        {
+            return new JsonObject().Put("gold", 110).Put("moon", 0).Put("firstPlus5", 0).Put("item", 1).Put("num", 1);
+        });
+        UIBuyItem buy = UIBuyItem.Instance;
+        buy.show(m_hammer, null);
+        Click(buy, "BuyBtn");
+        ZalsaRixSDK.Singleton.OnTianhuiPayResult("success");
+        Engine.RunFrames(30);
+        Assert.Equal(1, DataManager.Instance.getItemNumber("ItemInGame_Hammer"));
+        Assert.False(buy.m_isShow);
+        Assert.Equal(1f, Time.timeScale);
+    }
+
     [Fact]
     public void ShortOfGoldOpensTheStoreShortOfMoonOffersAMoonPack()
     {
