@@ -67,17 +67,18 @@ public class BGCheat : MonoBehaviour {
         }
 
         y += 0.1f;
+        double value;
         GUI.Label(getRect(0f,y,0.2f,0.1f),"width");
-        m_mwg[m_currentIndex].Width = (float)Convert.ToDouble(GUI.TextField(getRect(0.2f, y, 0.2f, 0.1f), m_mwg[m_currentIndex].Width.ToString()));
+        if (double.TryParse(GUI.TextField(getRect(0.2f, y, 0.2f, 0.1f), m_mwg[m_currentIndex].Width.ToString()), out value)) m_mwg[m_currentIndex].Width = (float)value;
         y += 0.1f;
 
 
         GUI.Label(getRect(0f, y, 0.2f, 0.1f), "up");
-        m_mwg[m_currentIndex].Up = (float)Convert.ToDouble(GUI.TextField(getRect(0.2f, y, 0.2f, 0.1f), m_mwg[m_currentIndex].Up.ToString()));
+        if (double.TryParse(GUI.TextField(getRect(0.2f, y, 0.2f, 0.1f), m_mwg[m_currentIndex].Up.ToString()), out value)) m_mwg[m_currentIndex].Up = (float)value;
         y += 0.1f;
 
         GUI.Label(getRect(0f, y, 0.2f, 0.1f), "down");
-        m_mwg[m_currentIndex].Down = (float)Convert.ToDouble(GUI.TextField(getRect(0.2f, y, 0.2f, 0.1f), m_mwg[m_currentIndex].Down.ToString()));
+        if (double.TryParse(GUI.TextField(getRect(0.2f, y, 0.2f, 0.1f), m_mwg[m_currentIndex].Down.ToString()), out value)) m_mwg[m_currentIndex].Down = (float)value;
         y += 0.1f;
 
         m_mwg[m_currentIndex].bInvert = GUI.Toggle(getRect(0f, y, 0.2f, 0.1f), m_mwg[m_currentIndex].bInvert,"invert");
