@@ -27,10 +27,14 @@ public class MoveWithGravity : MonoBehaviour {
             }
         }
 
-        // The start position is not negated or inverted, unlike in Update, so the first frames
-        // move back toward the opposite side.
+        // The start position is Update's target, so the first frames do not slide across.
         float posx = Input.acceleration.x * Width;
         float posy = Input.acceleration.y * Up;
+        if (!bInvert)
+        {
+            posx = -posx;
+            posy = -posy;
+        }
         if (posx > Width)
             posx = Width;
         if (posx < -Width)
