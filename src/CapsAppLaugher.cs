@@ -103,7 +103,7 @@ public class CapsAppLaugher : MonoBehaviour
         }
         else if (from == "game" && to == "main")
         {
-            return "UiText_loading_login_start";
+            return "UiText_loading_stage_map";
 
         }
         else if (from == "main" && to == "login")
