@@ -16,8 +16,10 @@ public class UIFriendIcon3D : MonoBehaviour {
 		mInLoading = false;
 		
 		mIcon.gameObject.SetActive(true);
+		m_materias.Add(mIcon.renderer.material);
 		if(mLoading != null){
 			mLoading.gameObject.SetActive(false);
+			m_materias.Add(mLoading.renderer.material);
         }
     }
 	
@@ -75,8 +77,7 @@ public class UIFriendIcon3D : MonoBehaviour {
 
     public void UpdateFogSetting(Color c, Vector2 v)
     {
-        // Only materials already in m_materias receive the fog values; with an empty list this
-        // does nothing.
+        // The icon's and the loading child's materials, gathered in Awake, receive the fog values.
         foreach (var item in m_materias)
         {
             item.SetVector("_FogSetting", v);
