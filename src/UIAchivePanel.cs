@@ -107,9 +107,8 @@ public class UIAchivePanel : MonoBehaviour {
 		}
 		m_cells[index].m_hand.SetActive(true);
 		// Clamping to Count - 4 keeps the last screen full instead of scrolling past the end; with
-		// 10 items and index 8 the scroll stops at row 6. With fewer than 4 items the index goes
-		// negative.
-		index = Mathf.Min(index, m_displayList.Count - 4);
+		// 10 items and index 8 the scroll stops at row 6. With fewer than 4 items it stays at 0.
+		index = Mathf.Max(Mathf.Min(index, m_displayList.Count - 4), 0);
 		Vector3 pos = m_dragPanel.transform.localPosition;
 		// Position and clip offset move by the same amount in opposite directions so the visible
 		// content shifts without the clip region moving.
