@@ -69,7 +69,7 @@ public class UICloudsDropItems : MonoBehaviour
         }else {
         }
 
-        if (newDay) {    
+        if (newDay && vecArray.Count > 0) {    
             UnityEngine.Random.seed= System.DateTime.Now.Second;
             // Range excludes its max: index runs 1..Count.
             index= UnityEngine.Random.Range(1,vecArray.Count+1);
