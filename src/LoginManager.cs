@@ -1045,6 +1045,8 @@ public class LoginManager : SynState
         catch (Exception er)
         {
             Debug.Log("synerr " + er.Message);
+            m_error = er.Message;
+            moveNext();
         }
     }
 
