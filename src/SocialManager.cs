@@ -34,8 +34,8 @@ public class SocialManager
     }
 
     /// <summary>
-    /// Every call creates a fresh platform object. The choice is saved to PlayerPrefs and
-    /// initialized unless it is Default.
+    /// Every call creates a fresh platform object; a choice with none written counts as Default.
+    /// The choice is saved to PlayerPrefs and initialized unless it is Default.
     /// </summary>
     public void ChangePlatform(SocialPlatformEnum plateform)
     {
@@ -48,11 +48,10 @@ public class SocialManager
                 m_plateform = new KTPlayPlatform();
                 break;
             case SocialPlatformEnum.Twitter:
-                break;
             case SocialPlatformEnum.Wechat:
-                break;
             default:
                 m_plateform = null;
+                plateform = SocialPlatformEnum.Default;
                 break;
         }
         m_currentPlatformType = plateform;

@@ -138,6 +138,11 @@ public class SocialTests
         SocialManager.Instance = null;
         new SocialManager().LoadLatestConnectPlatform();
         Assert.Equal("Facebook", SocialManager.Instance.CurrentPlatform.GetSocialName());
+        // A saved platform that has no implementation here leaves social login off.
+        PlayerPrefs.SetInt("socialplateform", (int)SocialPlatformEnum.Twitter);
+        SocialManager.Instance = null;
+        new SocialManager().LoadLatestConnectPlatform();
+        Assert.False(SocialManager.Instance.IsEnable());
     }
 
     [Fact]
