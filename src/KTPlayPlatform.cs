@@ -39,7 +39,7 @@ public class KTPlayPlatform : SocialPlatform
     {
         get
         {
-            // Login state comes from the SDK, but m_user is only filled by Login or OnLoginResult.
+            // Login state comes from the SDK; m_user is filled by Init, Login or OnLoginResult.
             if (IsLogin)
             {
                 return m_user.nickname;
@@ -75,6 +75,11 @@ public class KTPlayPlatform : SocialPlatform
         {
             m_isinit = true;
             Me = new SocialMe();
+        }
+        // The SDK may already hold a session from an earlier run.
+        if (IsLogin)
+        {
+            m_user = GetCurrentAccount();
         }
     }
 

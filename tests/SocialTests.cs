@@ -143,6 +143,10 @@ public class SocialTests
         SocialManager.Instance = null;
         new SocialManager().LoadLatestConnectPlatform();
         Assert.False(SocialManager.Instance.IsEnable());
+        // KTPlay already holds a session when the platform starts: its user is known before Login.
+        KTAccountManager.SetLoggedInUser(User(7));
+        SocialManager.Instance.ChangePlatform(SocialPlatformEnum.KTPlay);
+        Assert.Equal("n7", SocialManager.Instance.CurrentPlatform.UserName);
     }
 
     [Fact]
