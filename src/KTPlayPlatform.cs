@@ -324,12 +324,19 @@ public class KTPlayPlatform : SocialPlatform
     {
         string id = su.Id;
         KTUser ktuser = FindUserLocal(id);
+        if (ktuser == null)
+        {
+            // Neither the player nor a loaded friend: no picture.
+            callback(null);
+            return;
+        }
         GetHeadPhoto(ktuser, callback);
     }
 
     /// <summary>
-    /// The own id is compared in its full prefixed form. Friends match when the given id contains
-    /// their raw userId: "ktplay42" finds userId "42". Returns null when nothing matches.
+    /// The own id is compared in its full prefixed form. Friends match when the given id is their
+    /// raw userId with the same prefix: "ktplay42" finds userId "42". Returns null when nothing
+    /// matches.
     /// </summary>
     private KTUser FindUserLocal(string userid)
     {
@@ -337,7 +344,7 @@ public class KTPlayPlatform : SocialPlatform
             return m_user;
         foreach (KTUser item in m_friendsList)
         {
-            if(userid.IndexOf(item.userId)>-1)
+            if(userid == "ktplay" + item.userId)
             {
                 return item;
             }

@@ -149,6 +149,25 @@ public class SocialTests
         Assert.Equal("n7", SocialManager.Instance.CurrentPlatform.UserName);
     }
 
+    // Only the player and loaded friends have a picture to fetch: for anyone else, even an id
+    // that holds a friend's id, the icon comes back empty at once.
+    [Fact]
+    public void IconOfSomeoneNotAFriendIsEmpty()
+    {
+        Ready(1);
+        SocialPlatform kt = SocialManager.Instance.CurrentPlatform;
+        kt.Login(null);
+        kt.getFriends(delegate { });
+        int empty = 0;
+        foreach (string id in new[] { "ktplay99", "ktplay12" })
+        {
+            SocialUser u = new SocialUser();
+            u.Id = id;
+            u.attachIcon(delegate(Texture2D t) { empty += t == null ? 1 : 0; });
+        }
+        Assert.Equal(2, empty);
+    }
+
     [Fact]
     public void FriendsProgressFillsFromTheServer()
     {
