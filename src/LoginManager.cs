@@ -2738,6 +2738,11 @@ public class LoginManager : SynState
         if (e != null)
         {
             Debug.Log("onGetFriendsRequestOnKii:" + e.ToString());
+            if (m_getRequsetCallbackOnKii != null)
+            {
+                m_getRequsetCallbackOnKii();
+                m_getRequsetCallbackOnKii = null;
+            }
             return;
         }
         m_allRequestOnKii.Clear();

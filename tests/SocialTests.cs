@@ -309,6 +309,18 @@ public class SocialTests
         Assert.Equal("0", bar.GetChildComponent<UILabel>("mailnum").text);
     }
 
+    // The request list cannot be fetched (no server answer): the mail shows none.
+    [Fact]
+    public void InboxThatCannotBeFetchedShowsNoMail()
+    {
+        Ready(3);
+        LogIn();
+        Map();
+        UILabel mail = UIWindowManager.Singleton.GetUIWindow<UIMapHeart>().GetChildComponent<UILabel>("mailnum");
+        Assert.True(mail.gameObject.activeSelf);
+        Assert.Equal("0", mail.text);
+    }
+
     // Out of hearts, two friends are asked at once from the ask panel, and are grey for the day;
     // keys are asked from the unlock panel. (A friend's key ask is answered from the mail above.)
     [Fact]
