@@ -257,7 +257,7 @@ public class UILogin : UIWindow {
                 else if (Application.internetReachability == NetworkReachability.NotReachable) {
                     bShouldShow = false;
                 }
-                else if (LastShowVersionLogTime.DayOfYear == DateTime.Today.DayOfYear) {
+                else if (LastShowVersionLogTime.Date == DateTime.Today) {
                     bShouldShow = false;
                 }
                 else {
@@ -325,7 +325,7 @@ public class UILogin : UIWindow {
                 LastShowServerNoticeTime = Convert.ToDateTime(PlayerPrefs.GetString("LastShowServerNoticeTime"));
             }
             bool bShouldShow = false;
-            if (LastShowServerNoticeTime.DayOfYear == DateTime.Today.DayOfYear) {
+            if (LastShowServerNoticeTime.Date == DateTime.Today) {
                 bShouldShow = false;
             } else {
                 DateTime start = Convert.ToDateTime(PlayerPrefs.GetString("ServerNoticeStartDate" + GlobalVars.m_curServerNoticeIndex.ToString()));
