@@ -188,6 +188,7 @@ public class KTPlayPlatform : SocialPlatform
         yield return new WaitForEndOfFrame();
         tex.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
         byte[] b = tex.EncodeToPNG();
+        Texture2D.Destroy(tex);
         UIWait wait = UIWindowManager.Singleton.GetUIWindow<UIWait>();
         wait.StartWait(-1, Localization.Get("login_wating"), null, null);
         if (IsLogin)
@@ -241,7 +242,7 @@ public class KTPlayPlatform : SocialPlatform
     System.Action m_getRequsetCallback;
     private void EditorDebugOnLoginSuccess()
     {
-        if(IsLogin)
+        if(IsLogin && m_LoginCallback != null)
         {
             m_LoginCallback();
         }
@@ -270,7 +271,10 @@ public class KTPlayPlatform : SocialPlatform
                 KTInfoWindow.Info(status);
                 KTInfoWindow.Info("[------Unity------] AccountManager.UserProfile(): userId = " + loginCallbackParams.userId);
                 m_user = ktuser;
-                m_LoginCallback();
+                if (m_LoginCallback != null)
+                {
+                    m_LoginCallback();
+                }
                 success = true;
             }
         }
