@@ -1685,6 +1685,7 @@ public class LoginManager : SynState
             }
 
             ArrayList list = (ArrayList)ht["list"];
+            m_friendsLevel.Clear();
             for (int i = 0; i < list.Count; i++)
             {
                 Hashtable h = (Hashtable)list[i];
