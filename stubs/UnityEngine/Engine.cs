@@ -34,6 +34,7 @@ namespace UnityEngine
             Input.Reset(); GUI.Reset();
             Resources.s_cache.Clear();
             Application.loadedLevelName = ""; s_loads.Clear(); s_quit = false;
+            Application.internetReachability = NetworkReachability.NotReachable;
             Time.time = Time.deltaTime = Time.unscaledDeltaTime = Time.realtimeSinceStartup = s_fixedTime = 0f;
             Time.timeScale = 1f; Time.frameCount = 0;
             // the last run's folder goes, if it is one of ours
