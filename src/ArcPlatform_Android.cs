@@ -18,13 +18,17 @@ public class ArcPlatform_Android
     }
     public static void setNotify(string delay_seconds, string request_code, string title, string content)
     {
-        AndroidJavaClass TestClass = new AndroidJavaClass("com.bb.plugin.LocalMessage");
-        TestClass.CallStatic("setAlarm", delay_seconds, request_code, title, content);
+        using (AndroidJavaClass TestClass = new AndroidJavaClass("com.bb.plugin.LocalMessage"))
+        {
+            TestClass.CallStatic("setAlarm", delay_seconds, request_code, title, content);
+        }
     }
     public static void cancelNotify(string request_code, string title, string content)
     {
-        AndroidJavaClass TestClass = new AndroidJavaClass("com.bb.plugin.LocalMessage");
-        TestClass.CallStatic("cancelAlarm", request_code, title, content);
+        using (AndroidJavaClass TestClass = new AndroidJavaClass("com.bb.plugin.LocalMessage"))
+        {
+            TestClass.CallStatic("cancelAlarm", request_code, title, content);
+        }
     }
     
 }
