@@ -1836,7 +1836,19 @@ public class LoginManager : SynState
         }
         List<SocialUser> list = new List<SocialUser>();
         list.Add(user);
-        SocialManager.Instance.CurrentPlatform.askFriend(Localization.Get("facebook_SendHeart"), GIVE_HEART, GAME_NAME, list, callback);
+        SocialManager.Instance.CurrentPlatform.askFriend(Localization.Get("facebook_SendHeart"), GIVE_HEART, GAME_NAME, list, delegate(bool success, List<SocialUser> users)
+        {
+            // A heart that could not be sent can be given again.
+            if (!success)
+            {
+                m_giveHeartFriends.Remove(user.Id);
+                saveGiveHeartFriends();
+            }
+            if (callback != null)
+            {
+                callback(success, users);
+            }
+        });
         m_giveHeartFriends.Add(user.Id);
         saveGiveHeartFriends();
     }

@@ -247,7 +247,7 @@ public class SocialTests
         SocialUser f1 = LM.getFriendByID("ktplay1"), f2 = LM.getFriendByID("ktplay2"), f3 = LM.getFriendByID("ktplay3");
         LM.checkDay();
         GlobalVars.CurStageNum = 3;
-        // One ask at a time waits for its answer; the last two are refused (server unreachable).
+        // One ask at a time waits for its answer; the last three are refused (server unreachable).
         LM.askForHeart(new List<SocialUser> { f1, f2 });
         Engine.Step();
         LM.askForKey(new List<SocialUser> { f1 });
@@ -259,6 +259,8 @@ public class SocialTests
         LM.askForHeart(new List<SocialUser> { f3 });
         Engine.Step();
         LM.askForKey(new List<SocialUser> { f2 });
+        Engine.Step();
+        LM.giveHeart(f1);
         Engine.Step();
         Assert.Equal(new[] { "askheart ktplay1,ktplay2", "askKey_3 ktplay1", "giveheart ktplay3", "giveKey_3 ktplay2" }, m_sent.ToArray());
         // The answered asks are saved for the day.
