@@ -22,7 +22,7 @@ public class StageChooserList {
         // A missing or empty filename falls back to the default file, and mConfigFileName records
         // the file that was actually attempted.
         if (mText == null) {
-            UnityEngine.Debug.Log("PlayerModel: Load dssrewewe file error: " + filename);
+            UnityEngine.Debug.Log("PlayerModel: Load StageChooserList file error: " + filename);
             mConfigFileName = CONFIG_FILE_NAME;
             mText = UnityEngine.Resources.Load("PlayerModelConfig/" + CONFIG_FILE_NAME) as UnityEngine.TextAsset;
         }
@@ -33,7 +33,7 @@ public class StageChooserList {
         // The report name is the text after the last '_', e.g. "default" for the default file.
         mNameForReport = splits[splits.Length - 1];
         if (mText != null) {
-            UnityEngine.Debug.Log("PlayerModel: Load dssrewewe file success: " + mConfigFileName);
+            UnityEngine.Debug.Log("PlayerModel: Load StageChooserList file success: " + mConfigFileName);
         }
         // If even the default file is missing, mText is null and the exception is caught, which
         // leaves the map empty.
@@ -54,7 +54,7 @@ public class StageChooserList {
 
     //main
     public PlayerTactic Choose(string stage, float comeback_days, int fail_times) {
-        UnityEngine.Debug.Log("********************[PlayerModel]Call function sasagnj(stage " + stage + ", " + comeback_days + " days, failtimes " + fail_times + ")");
+        UnityEngine.Debug.Log("********************[PlayerModel]Call function GetTactic(stage " + stage + ", " + comeback_days + " days, failtimes " + fail_times + ")");
         if (mStageMap.ContainsKey(stage)) {
             string filestr = mStageMap[stage];
             string[] words = filestr.Split(new char[]{' '});
@@ -69,7 +69,7 @@ public class StageChooserList {
         else {
             return null;
         }
-        return mChooserBuff.sasagnj(comeback_days, fail_times);
+        return mChooserBuff.GetTactic(comeback_days, fail_times);
     }
 }
 
@@ -127,7 +127,7 @@ public class PlayerTactic {
     private const string NAN = "NaN";
 
     public string mName;
-    public fewe mDefaultDifficulty; //default state
+    public DifficultyType mDefaultDifficulty; //default state
 
     private float[] mProgressPoints; //progress data
     private string[] n_max; //m
@@ -139,7 +139,7 @@ public class PlayerTactic {
 
     protected float[][] mColorWeights = null; //type color und
 
-    public ewwww2222w mProgress;
+    public CriticalDetector mProgress;
     public int[] mColorThresholds;
 
     /// <summary>
@@ -162,7 +162,7 @@ public class PlayerTactic {
 
     public PlayerTactic(string name) {
         mName = name;
-        mProgress = new ewwww2222w();
+        mProgress = new CriticalDetector();
         mColorWeights = GetColorWeights();
         for (int i = 0; i < mRangeBegin.Length; i++) {
             mRangeBegin[i] = new Range();
@@ -241,7 +241,7 @@ public class PlayerTactic {
     }
 
     //public funcs
-    public void SetDefaultDifficulty(fewe dt) {
+    public void SetDefaultDifficulty(DifficultyType dt) {
         mDefaultDifficulty = dt;
         PlayerModelManager.mInstance.mDifficulty = mDefaultDifficulty;
     }
@@ -371,35 +371,35 @@ public class PlayerTactic {
     /// </summary>
     public void RefreshDifficulty() {
         if (GameLogic.Singleton != null && GameLogic.Singleton.IsInSugaCrashTime()) {
-            SetDifficulty(fewe.Normal);
+            SetDifficulty(DifficultyType.Normal);
             return;
         }
-        fewe nowType = PlayerModelManager.mInstance.mDifficulty;
+        DifficultyType nowType = PlayerModelManager.mInstance.mDifficulty;
         int r = (int)nowType;
 
-        UpdateRanges(mProgress.sdaq1244());
+        UpdateRanges(mProgress.GetResourceProcess());
 
         float v = mProgress.GetValue();
 
         if (v > mRange[r].max) {
-            nowType = (fewe)(r + 1);
+            nowType = (DifficultyType)(r + 1);
         }
         else if (v < mRange[r].min) {
-            nowType = (fewe)(r - 1);
+            nowType = (DifficultyType)(r - 1);
         }
         if (nowType != PlayerModelManager.mInstance.mDifficulty) {
             SetDifficulty(nowType);
         }
     }
 
-    public void SetDifficulty(fewe new_type) {
+    public void SetDifficulty(DifficultyType new_type) {
         // Null thresholds force a rebuild even when the level is unchanged, which is what
         // ResetDifficulty relies on.
         if (new_type != PlayerModelManager.mInstance.mDifficulty || mColorThresholds == null) {
             PlayerModelManager.mInstance.mDifficulty = new_type;
             mColorThresholds = BuildColorThresholds(new_type);
             if (GameLogic.Singleton != null) {
-                GameLogic.Singleton.asaqhgi(false);
+                GameLogic.Singleton.RefillColorPool(false);
             }
         }
     }
@@ -414,7 +414,7 @@ public class PlayerTactic {
     /// than a weight row, the extra leading colours take the first weight, e.g. 4 colours with
     /// {1,0.6,0.4} give 1,2,2.6,3 and 3333,6666,8666,10000.
     /// </summary>
-    protected int[] BuildColorThresholds(fewe d) {
+    protected int[] BuildColorThresholds(DifficultyType d) {
         if (GlobalVars.CurStageData == null) {
             return null;
         }
@@ -507,12 +507,12 @@ public class TacticLibrary {
             }
             string[] val = op.GetStringValue(key).Split(new char[]{' '});
 
-            PlayerTactic bkk = new PlayerTactic(key);
-            bkk.SetDefaultDifficulty((fewe)(int)System.Enum.Parse(typeof(fewe), val[0]));
+            PlayerTactic tactic = new PlayerTactic(key);
+            tactic.SetDefaultDifficulty((DifficultyType)(int)System.Enum.Parse(typeof(DifficultyType), val[0]));
 
-            bkk.SetRanges(val[1], val[2], val[3], val[4], val[5], val[6], val[7]);
+            tactic.SetRanges(val[1], val[2], val[3], val[4], val[5], val[6], val[7]);
 
-            mTactics.Add(bkk);
+            mTactics.Add(tactic);
         }
     }
 

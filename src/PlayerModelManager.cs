@@ -28,7 +28,7 @@ public class PlayerModelManager {
 
     public string mMachineID = SystemInfo.deviceUniqueIdentifier;
     private bool mIsFarthestStage;
-    public fewe mDifficulty;
+    public DifficultyType mDifficulty;
     public PlayerTactic mTactic;
     private bool mIsEnterStage;
     private bool mIsTacticForced;
@@ -253,7 +253,7 @@ public class PlayerModelManager {
     public void OnStageFailed() {
         if (mIsFarthestStage)
         {
-            LMN.Singleton().ppadqwsz();
+            LMN.Singleton().OnFailStage();
             LMN.Singleton().AddFailLog();
             LMN.Singleton().Save();
             if (mTactic == null)
@@ -270,12 +270,12 @@ public class PlayerModelManager {
             mGATacticFailCount[TacticNum].game_count += 1;
 
             //关卡剩余平均进度
-            if (mTactic.mProgress.sdaq1244() > 0.2f)
+            if (mTactic.mProgress.GetResourceProcess() > 0.2f)
             {
                 // Incremental mean: for example, a mean of 0.5 over 2 failures plus a new value of
-                // 0.8 gives (2*0.5+0.8)/3 = 0.6. Only failures with sdaq1244() above 0.2 are
+                // 0.8 gives (2*0.5+0.8)/3 = 0.6. Only failures with GetResourceProcess() above 0.2 are
                 // counted.
-                mGATacticFailCount[TacticNum].rest_rate = (mGATacticFailCount[TacticNum].rest_rate_count * mGATacticFailCount[TacticNum].rest_rate + mTactic.mProgress.eaawqq()) / (mGATacticFailCount[TacticNum].rest_rate_count + 1);
+                mGATacticFailCount[TacticNum].rest_rate = (mGATacticFailCount[TacticNum].rest_rate_count * mGATacticFailCount[TacticNum].rest_rate + mTactic.mProgress.GetRestOfTarget()) / (mGATacticFailCount[TacticNum].rest_rate_count + 1);
                 mGATacticFailCount[TacticNum].rest_rate_count += 1;
             }
             SaveGATacticFailCount();
@@ -306,7 +306,7 @@ public class PlayerModelManager {
             mTactic.ResetDifficulty();
             return;
         }
-        mTactic = TacticLibrary.Get(LMN.Singleton().ppasdfxxs() ? LMN.Singleton().pplfkds() : LMN.Singleton().ppksjdjwj());
+        mTactic = TacticLibrary.Get(LMN.Singleton().IsFailTactic() ? LMN.Singleton().GetFailTactic() : LMN.Singleton().GetPassTactic());
         // TacticLibrary.Get already falls back to the first tactic, so this null fallback can
         // apply only if the library holds a null entry.
         if (mTactic == null)
@@ -416,7 +416,7 @@ public class PlayerModelManager {
                 k.GAKey_secret = idsection["GAKey_secret"].ToString();
                 k.Max = Int32.Parse(idsection["Max"].ToString());
                 k.Min = Int32.Parse(idsection["Min"].ToString());
-                k.dssreweweName = idsection["StageChooserListName"].ToString();
+                k.StageChooserListName = idsection["StageChooserListName"].ToString();
                 ids.Add(k);
             }
         }
@@ -441,11 +441,11 @@ public class PlayerModelManager {
     /// </summary>
     public void OnBuyItem(int side) {
         if (side > 0) {
-            int curFail = StageData.dswwwewex(GlobalVars.HeadStagePos) + 5;
+            int curFail = StageData.GetFailCount(GlobalVars.HeadStagePos) + 5;
             StageData.SetFailCount(GlobalVars.HeadStagePos, curFail);
         }
         else {
-            int curFail = StageData.dswwwewex(GlobalVars.HeadStagePos) - 3;
+            int curFail = StageData.GetFailCount(GlobalVars.HeadStagePos) - 3;
             if (curFail < 0) {
                 curFail = 0;
             }
@@ -457,9 +457,9 @@ public class PlayerModelManager {
     public bool CheckComebackReset() {
         // An absence of 7 or more days resets the LMN state to the farthest stage; the return
         // value tells Init to skip the normal load.
-        if (GlobalVars.dswwe2 >= 7) {
-            LMN.Singleton().Reset(StageData.GetFarthestStage(), GlobalVars.dswwe2);
-            LMN.Singleton().ppowlekdskk();
+        if (GlobalVars.ComebackDays >= 7) {
+            LMN.Singleton().Reset(StageData.GetFarthestStage(), GlobalVars.ComebackDays);
+            LMN.Singleton().SetCurStagePass();
             return true;
         }
         return false;
@@ -481,16 +481,16 @@ public class PlayerModelManager {
         //增加一个100%成功率的情况
         if (DataManager.Instance.PaidCoins > 0)
         {
-            LMN.Singleton().pplkinbtvc(LMN.pposkdwidsk.ValidBuy);
+            LMN.Singleton().OnModify(LMN.ModifyType.ValidBuy);
             DataManager.Instance.PaidCoins = DataManager.Instance.PaidCoins - 60;
         }
         else if (fbCount <= 2) {
             PlayerPrefs.SetInt("FBCount", fbCount + 1);
-            LMN.Singleton().pplkinbtvc(LMN.pposkdwidsk.ValidBuy);
+            LMN.Singleton().OnModify(LMN.ModifyType.ValidBuy);
         }
         else if (DataManager.Instance.Gold < 60 && noFack) {
             PlayerPrefs.SetInt("NFS", 1);
-            LMN.Singleton().pplkinbtvc(LMN.pposkdwidsk.ValidBuy);
+            LMN.Singleton().OnModify(LMN.ModifyType.ValidBuy);
         }
     }
 
@@ -498,7 +498,7 @@ public class PlayerModelManager {
     }
 
     public int FailCountInLastSeconds(long seconds) {
-        return LMN.Singleton().dswwwewexInLastSeconds(seconds);
+        return LMN.Singleton().GetFailCountInLastSeconds(seconds);
     }
 
     /// <summary>
