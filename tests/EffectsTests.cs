@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Issue 11 job 3 (BillBoard, CameraFov) and issue 14 job 4: the small effect components, each on
+// The small effect components (BillBoard, CameraFov and the like), each on
 // objects made as a scene or view holds them, run by the frame loop.
 public class EffectsTests
 {

@@ -4,7 +4,7 @@ using KiiCorp.Cloud.Storage;
 using UnityEngine;
 using Xunit;
 
-// Issue 12: the map's panels. The launcher brings up the login scene; the test then makes the map
+// The map's panels. The launcher brings up the login scene; the test then makes the map
 // windows and panels a job needs, as the main scene does.
 public class MapPanelTests
 {

@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Issue 11: the launcher's scene changes, the map scene, the 3D map and the heart bar, each from
+// The launcher's scene changes, the map scene, the 3D map and the heart bar, each from
 // the login screen's Play, with the main scene made by Scenes.Build as the engine would load it.
 public class MapTests
 {
@@ -29,7 +29,7 @@ public class MapTests
         Engine.RunFrames(90);
     }
 
-    // Job 1: Play with one stage open goes through "loading" to "main" and on into stage 1; the
+    // Play with one stage open goes through "loading" to "main" and on into stage 1; the
     // level's end brings back the map, and a logout the login scene. Each change saves progress.
     [Fact]
     public void PlayLoadsTheMainSceneAndStartsTheLevel()
@@ -62,7 +62,7 @@ public class MapTests
         Assert.Empty(Engine.Errors.FindAll(e => e.Contains("Exception")));
     }
 
-    // Job 2: the map scene's windows; the back key closes the open stage info (and the friends'
+    // The map scene's windows; the back key closes the open stage info (and the friends'
     // board with it), then asks to quit, then takes the question back.
     [Fact]
     public void BackKeyClosesThePopupElseAsksToQuit()
@@ -86,7 +86,7 @@ public class MapTests
         Assert.Empty(Engine.Errors.FindAll(e => e.Contains("Exception")));
     }
 
-    // Job 3: a tap on Stage3 opens stage 3; a locked stage has no collider; a drag stops at the map's end.
+    // A tap on Stage3 opens stage 3; a locked stage has no collider; a drag stops at the map's end.
     [Fact]
     public void TapOpensTheStageAndDragIsClamped()
     {
@@ -122,7 +122,7 @@ public class MapTests
         Assert.Empty(Engine.Errors.FindAll(e => e.Contains("Exception")));
     }
 
-    // Job 4: 3 of 5 hearts, the last refill 10 minutes ago: 3 shown and the wait for the next on the
+    // 3 of 5 hearts, the last refill 10 minutes ago: 3 shown and the wait for the next on the
     // timer (30 min interval less 10, shown at 99.3% below player level 1); the heart button opens UINoMoreHearts.
     [Fact]
     public void HeartBarShowsHeartsAndRefillTimer()

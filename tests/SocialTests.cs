@@ -7,7 +7,7 @@ using KiiCorp.Cloud.Storage;
 using UnityEngine;
 using Xunit;
 
-// Issue 10: social platform, friends, hearts and keys between friends. The KTPlay stand-in plays
+// Social platform, friends, hearts and keys between friends. The KTPlay stand-in plays
 // the user and friend list; Kii handlers play the server, which answers on a later frame.
 public class SocialTests
 {

@@ -5,7 +5,7 @@ using UnityEngine;
 using ZalsaRix.Config;
 using Xunit;
 
-// Issue 13: the store, buying items and moon, the server purchase, the pay SDK and the publishers.
+// The store, buying items and moon, the server purchase, the pay SDK and the publishers.
 public class StoreTests
 {
     DataItem m_hammer;
