@@ -2230,7 +2230,7 @@ public class LoginManager : SynState
         SaveDataInJson.Instance.readAntiCheat("localGold", c);
         if (Publisher.IsEnable())
         {
-            if (ArkConfig.GetPublisher() == 4)
+            if (ArkConfig.GetPublisher() == Publisher_Type.MI)
             {
                 if (archive == 3)
                 {

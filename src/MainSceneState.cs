@@ -377,9 +377,9 @@ public class Map3D : MapImplement
         {
             z = 3666;
         }
-        if (z < 48)
+        if (z < CAMERA_NEAREST)
         {
-            z = 48;
+            z = CAMERA_NEAREST;
         }
         m_targetZ = z;
         cameraTarget.LocalPositionZ (m_targetZ);
@@ -718,14 +718,14 @@ public class Map3D : MapImplement
             return;
         }
 
-        Vector3 pos = Input.mousePosition - old_position;
+        Vector3 delta = Input.mousePosition - old_position;
         // A drag across the full screen height moves the target by 320 units of z; dragging upward
         // (positive y) lowers z.
-        float deltaZ = pos.y / Screen.height * 160 * 2;
+        float deltaZ = delta.y / Screen.height * 160 * 2;
 
         // Once the finger moves more than 2 pixels in one step the gesture counts as a drag, and
         // OnTap ignores it until the next OnDragStart clears the flag.
-        m_isDragHold = m_isDragHold || Mathf.Abs(pos.y) > 2;
+        m_isDragHold = m_isDragHold || Mathf.Abs(delta.y) > 2;
         old_position = Input.mousePosition;
 
 
@@ -736,9 +736,9 @@ public class Map3D : MapImplement
         {
             tmpZ = 3666;
         }
-        else if (tmpZ < 48)
+        else if (tmpZ < CAMERA_NEAREST)
         {
-            tmpZ = 48;
+            tmpZ = CAMERA_NEAREST;
         }
         m_targetZ = tmpZ;
     }

@@ -32,10 +32,10 @@ public abstract class Publisher : MonoBehaviour
     {
         switch (ArkConfig.GetPublisher())
         {
-            case 3:
+            case Publisher_Type.LEO:
                 instance = gameObject.AddComponent<LeoPublisher>();
                 break;
-            case 4:
+            case Publisher_Type.MI:
                 instance = gameObject.AddComponent<ZalsarixMidEastPublisher>();
                 break;
             default:
