@@ -19,6 +19,6 @@ public class ModuleBase : MonoBehaviour {
 		Transform t = transform.Find(path);
 		if (t == null)
 			return null;
-		return t.GetComponent<T>() as T;
+		return t.GetComponent<T>();
 	}
 }

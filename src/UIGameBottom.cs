@@ -601,8 +601,7 @@ public class UIGameBottom : UIWindow
             DataItem item = DataManager.Instance.getItemFromPurchase(m_items[i]);
             if (item != null)
             {
-                int num = DataManager.Instance.getItemNumber(item.m_id);
-                m_itemNums[i].setNum(num);
+                m_itemNums[i].setNum(DataManager.Instance.getItemNumber(item.m_id));
             }
         }
     }

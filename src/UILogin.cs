@@ -185,13 +185,13 @@ public class UILogin : UIWindow {
     public void onLogin(bool success) {
         // The social button is hidden only after a full login, not just a successful callback.
         if (success && LoginManager.Instance.IsFullLogin) {
-            (m_facebookBtnEffect as ShowSimpleUIEffect).HideEffect(onHideFacebookBtn);
+            m_facebookBtnEffect.HideEffect(onHideFacebookBtn);
         }
     }
 
     public void showFacebookBtn() {
-        (m_facebookBtnEffect as ShowSimpleUIEffect).gameObject.SetActive(true);
-        (m_facebookBtnEffect as ShowSimpleUIEffect).ShowEffect();
+        m_facebookBtnEffect.gameObject.SetActive(true);
+        m_facebookBtnEffect.ShowEffect();
     }
 
     public void onHideBlackBtn() {

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 // The map's panels. The launcher brings up the login scene; the test then makes the map
-// windows and panels a job needs, as the main scene does.
+// windows and panels a test needs, as the main scene does.
 public class MapPanelTests
 {
     int m_gold = 100;   // the server's record

@@ -5,7 +5,7 @@ using UnityEngine;
 using Webgame.Utility;
 using Xunit;
 
-// The rules the jobs rest on: JSON numbers, config key order, the sync queue and the window life cycle.
+// The rules the other tests rest on: JSON numbers, config key order, the sync queue and the window life cycle.
 public class ServicesTests
 {
     public ServicesTests() { TestWorld.Fresh(); }
