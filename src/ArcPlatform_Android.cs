@@ -18,16 +18,16 @@ public class ArcPlatform_Android
     }
     public static void setNotify(string delay_seconds, string request_code, string title, string content)
     {
-        using (AndroidJavaClass TestClass = new AndroidJavaClass("com.bb.plugin.LocalMessage"))
+        using (AndroidJavaClass localMessageClass = new AndroidJavaClass("com.bb.plugin.LocalMessage"))
         {
-            TestClass.CallStatic("setAlarm", delay_seconds, request_code, title, content);
+            localMessageClass.CallStatic("setAlarm", delay_seconds, request_code, title, content);
         }
     }
     public static void cancelNotify(string request_code, string title, string content)
     {
-        using (AndroidJavaClass TestClass = new AndroidJavaClass("com.bb.plugin.LocalMessage"))
+        using (AndroidJavaClass localMessageClass = new AndroidJavaClass("com.bb.plugin.LocalMessage"))
         {
-            TestClass.CallStatic("cancelAlarm", request_code, title, content);
+            localMessageClass.CallStatic("cancelAlarm", request_code, title, content);
         }
     }
     

@@ -157,7 +157,7 @@ public class CapsAppLaugher : MonoBehaviour
         return string.Empty;
 
     }
-    public void changeSceneToMain(bool showIcon = true)
+    public void changeSceneToMain(bool isStartGame = true)
     {
         //確認場景是否為該場景，是則不進行切換
         if (m_currentScene != "main")
@@ -172,7 +172,7 @@ public class CapsAppLaugher : MonoBehaviour
             UILoading.m_loadingIconString = getLoadingIconString(m_currentScene, "main");
             m_preScene = m_currentScene;
             m_currentScene = "main";
-            base.StartCoroutine(startToChangeToMain(showIcon, isAfterGame));
+            base.StartCoroutine(startToChangeToMain(isStartGame, isAfterGame));
         }
     }
     public void changeSceneToGame(bool showIcon = true)
@@ -382,7 +382,7 @@ public class CapsAppLaugher : MonoBehaviour
         }
 
         m_isChangingScene = false;
-        // This flag is changeSceneToMain's showIcon argument. When it is true, the map scene goes
+        // This flag is changeSceneToMain's isStartGame argument. When it is true, the map scene goes
         // straight on into a level through StartGame.
         if (is_start_game)
         {

@@ -61,12 +61,12 @@ public class FlyEffectManager
         {
             FlyEffectData result;
             result = new FlyEffectData();
-            GameObject i = Object.Instantiate(m_effectSample) as GameObject;
-            i.transform.parent = m_effectSample.transform.parent;
+            GameObject clone = Object.Instantiate(m_effectSample) as GameObject;
+            clone.transform.parent = m_effectSample.transform.parent;
             // Reparenting keeps the world scale, so the local scale is reset to one.
-            i.transform.localScale = Vector3.one;
-            result.sprite = i.GetComponent<UISprite>();
-            result.posTweener = i.GetComponent<TweenPosition>();
+            clone.transform.localScale = Vector3.one;
+            result.sprite = clone.GetComponent<UISprite>();
+            result.posTweener = clone.GetComponent<TweenPosition>();
             return result;
         }
     }

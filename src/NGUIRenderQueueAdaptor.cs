@@ -9,7 +9,7 @@ public class NGUIRenderQueueAdaptor : MonoBehaviour {
     public UIWidget base_texture;
     public int renderQueueOffset;
     private Material mat;
-    private int land_render_queue;
+    private int last_render_queue;
 
     // Use this for initialization
     void Start()
@@ -42,10 +42,10 @@ public class NGUIRenderQueueAdaptor : MonoBehaviour {
             int render_queue = base_texture.panel.FindDrawCall(base_texture).finalRenderQueue + renderQueueOffset;
             // The material is written only when the queue changes; sharedMaterial affects every
             // renderer using it.
-            if (render_queue != land_render_queue)
+            if (render_queue != last_render_queue)
             {
-                land_render_queue = render_queue;
-                mat.renderQueue = land_render_queue;
+                last_render_queue = render_queue;
+                mat.renderQueue = last_render_queue;
             }
         }
     }

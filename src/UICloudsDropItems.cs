@@ -10,7 +10,7 @@ public class UICloudsDropItems : MonoBehaviour
     //蒲公英
     Transform m_flyCoinTarget;
 	FlyIcon m_Add5CoinFly;
-	GameObject cc;
+	GameObject m_cloudCoin;
     public bool isGoldCloud;
     private static bool newDay=false;
     public static List<Vector3> vecArray=new List<Vector3>();
@@ -92,9 +92,9 @@ public class UICloudsDropItems : MonoBehaviour
         {
 			return;
 		}
-		cc=UIWindowManager.Singleton.GetUIWindow<UIMapHeart>().cloudCoin;
+		m_cloudCoin=UIWindowManager.Singleton.GetUIWindow<UIMapHeart>().cloudCoin;
 
-		m_Add5CoinFly = cc.GetComponent<FlyIcon>();
+		m_Add5CoinFly = m_cloudCoin.GetComponent<FlyIcon>();
 		m_Add5CoinFly.m_target=m_flyCoinTarget;
 		m_Add5CoinFly.startFly();
 		// Gold is granted after 1.2 seconds, letting the fly animation finish first.

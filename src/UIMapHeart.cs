@@ -46,7 +46,7 @@ public class UIMapHeart : UIWindow
     public SkillToturialUI m_stUI;
 
     public TweenPosition tweenPosAchievementBtn;
-    public TweenPosition tweenPosStoreBtn;
+    public TweenPosition tweenPosBagBtn;
     public TweenPosition tweenPosMailBtn;
     public TweenPosition tweenPosVIPBtn;
     public TweenPosition tweenPosSocialBtn;
@@ -91,7 +91,7 @@ public class UIMapHeart : UIWindow
     public void HideStoreAndMailBtn(bool keepInventory=false)
     {
         if( !keepInventory )
-            tweenPosStoreBtn.Play(true);
+            tweenPosBagBtn.Play(true);
         tweenPosMailBtn.Play(true);
         tweenPosVIPBtn.Play(true);
         tweenPosJOYBtn.Play(true);
@@ -101,7 +101,7 @@ public class UIMapHeart : UIWindow
 
     public void ShowStoreAndMailBtn()
     {
-        tweenPosStoreBtn.PlayReverse();
+        tweenPosBagBtn.PlayReverse();
         tweenPosMailBtn.PlayReverse();
         tweenPosVIPBtn.PlayReverse();
         tweenPosJOYBtn.PlayReverse();
@@ -135,7 +135,7 @@ public class UIMapHeart : UIWindow
         tweenPosVIPBtn = UIToolkits.FindChild(mUIObject.transform, "VIPBtn").gameObject.GetComponent<TweenPosition>();
         tweenPosJOYBtn = UIToolkits.FindChild(mUIObject.transform,"JOYBtn").gameObject.GetComponent<TweenPosition>();
         tweenPosSocialBtn = UIToolkits.FindChild(mUIObject.transform, "SocialBtn").gameObject.GetComponent<TweenPosition>();
-        tweenPosStoreBtn  = UIToolkits.FindChild(mUIObject.transform, "bagBtn").gameObject.GetComponent<TweenPosition>();
+        tweenPosBagBtn  = UIToolkits.FindChild(mUIObject.transform, "bagBtn").gameObject.GetComponent<TweenPosition>();
         tweenPosMailBtn = UIToolkits.FindChild(mUIObject.transform, "PosAnim").gameObject.GetComponent<TweenPosition>();
 
 
@@ -600,9 +600,9 @@ public class UIMapHeart : UIWindow
         }
 
         // Re-lays out auto-layout children after buttons were shown or hidden above.
-        AutoLayoutYUI[] auto = mUIObject.transform.GetComponentsInChildren<AutoLayoutYUI>();
-        foreach(AutoLayoutYUI auto1 in auto){
-            auto1.Reset();
+        AutoLayoutYUI[] layouts = mUIObject.transform.GetComponentsInChildren<AutoLayoutYUI>();
+        foreach(AutoLayoutYUI layout in layouts){
+            layout.Reset();
         }
 
     }
@@ -820,8 +820,7 @@ public class UIMapHeart : UIWindow
     //---------------------------------------------------------
     private void onClickSocial()
     {
-        bool isFullLogin = LoginManager.Instance.IsFullLogin;
-        if( !isFullLogin )
+        if( !LoginManager.Instance.IsFullLogin )
         {
             // Not fully logged in: start a manual login and handle the result in OnLoginFinish
             // instead of opening the social UI.

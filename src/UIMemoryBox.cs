@@ -62,10 +62,10 @@ public class UIMemoryBox : UIWindow
         m_storyLabel.text = string.Empty;
 
         string txt = string.Empty;
-        string jsonString = ResourceManager.Singleton.LoadTextFile( "MemoryBox"+ GlobalVars.CurStageNum );
-        if( jsonString != string.Empty )
+        string fileText = ResourceManager.Singleton.LoadTextFile( "MemoryBox"+ GlobalVars.CurStageNum );
+        if( fileText != string.Empty )
         {
-            StringReader reader = new StringReader( jsonString );
+            StringReader reader = new StringReader( fileText );
             string line = reader.ReadLine();
             while( line != null )
             {

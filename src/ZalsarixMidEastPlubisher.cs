@@ -18,7 +18,7 @@ public class ZalsarixMidEastPlugin
 		return javaClass;
 	}
 
-    public static bool IsShowUserCenter()
+    public static bool IsShowGamePayView()
 	{
 		return GetJavaClass().CallStatic<bool>("UnityCall_SolnoTia_IsShowGamePayView");
 	}
@@ -33,6 +33,6 @@ public class ZalsarixMidEastPublisher : Publisher
 
     public override bool IsShowGamePayView()
     {
-        return ZalsarixMidEastPlugin.IsShowUserCenter();
+        return ZalsarixMidEastPlugin.IsShowGamePayView();
     }
 };
