@@ -25,7 +25,7 @@ public class LoginManager : SynState
     private bool m_anonymous = false;
     private string m_userName;
     private string m_displayName;
-    public int LastCheckRand { get { return m_lastCheckRank; } set { m_lastCheckRank = value; } }
+    public int LastCheckRank { get { return m_lastCheckRank; } set { m_lastCheckRank = value; } }
     private bool m_deleteAccount = false;
     private int m_syncCount = 0;
     private int m_lastCheckRank = -1;
@@ -1072,8 +1072,7 @@ public class LoginManager : SynState
         obj.Put("heartTime", heartTimeT.ToString());
         obj.Put("skillFtue", SaveDataInJson.Instance.GetInt("skill_toturial"));
         obj.Put("skillFtue1", SaveDataInJson.Instance.GetInt("skillFtue"));
-        int unlockStage = 0;
-        unlockStage = SaveDataInJson.Instance.GetInt("unlockStageNum");
+        int unlockStage = SaveDataInJson.Instance.GetInt("unlockStageNum");
         obj.Put("unlockStage", unlockStage);
         obj.Put("exp", GlobalVars.m_Player.m_TotalExp);
         AntiCheat c = new AntiCheat(0);
@@ -1115,13 +1114,13 @@ public class LoginManager : SynState
         List<int> fails = new List<int>(GlobalVars.StageFailedArray);
         List<int> questStars = new List<int>(GlobalVars.StageQuestStarArray);
 
-        int num = GlobalVars.AvailabeStageCount;
-        stars.RemoveRange(num, stars.Count - num);
-        scores.RemoveRange(num, scores.Count - num);
-        fails.RemoveRange(num, fails.Count - num);
-        questStars.RemoveRange(num, questStars.Count - num);
+        int availableStageCount = GlobalVars.AvailabeStageCount;
+        stars.RemoveRange(availableStageCount, stars.Count - availableStageCount);
+        scores.RemoveRange(availableStageCount, scores.Count - availableStageCount);
+        fails.RemoveRange(availableStageCount, fails.Count - availableStageCount);
+        questStars.RemoveRange(availableStageCount, questStars.Count - availableStageCount);
 
-        for (int i = 0; i < 13; i++)
+        for (int i = 0; i < SkillManager.SKILL_COUNT; i++)
         {
             arr.Put(SkillManager.m_Skills[i].m_curLevel);
         }
@@ -1226,7 +1225,7 @@ public class LoginManager : SynState
             return old;
         }
 
-        int h = (int)((float)s / CapsConfig.Instance.GetHeartInterval);
+        int h = (int)(s / CapsConfig.Instance.GetHeartInterval);
         return old + h;
     }
 
@@ -1234,8 +1233,7 @@ public class LoginManager : SynState
     {
         for (int i = 0; i < m_archiveLevel.Length; i++)
         {
-            int level = (int)ht["archive" + i];
-            m_archiveLevel[i] = level;
+            m_archiveLevel[i] = (int)ht["archive" + i];
         }
         if (ht.Contains("vipTime"))
         {
@@ -1256,16 +1254,16 @@ public class LoginManager : SynState
             DateTime lastLoginTime = timeStampToDate(loginT);
             if (lastLoginTime.Year != ServerTime.Year || lastLoginTime.DayOfYear != ServerTime.DayOfYear)
             {
-                m_archiveLevel[3] = 0;
+                m_archiveLevel[(int)AchievementType.Login] = 0;
             }
             else
             {
-                m_archiveLevel[3] = 1;
+                m_archiveLevel[(int)AchievementType.Login] = 1;
             }
         }
         else
         {
-            m_archiveLevel[3] = 0;
+            m_archiveLevel[(int)AchievementType.Login] = 0;
         }
 
         if (ht.Contains("wxTime"))
@@ -1276,16 +1274,16 @@ public class LoginManager : SynState
             AchiveState a = DataManager.Instance.getAchivementState(AchievementType.weichat);
             if (lastLoginTime.Year != ServerTime.Year || lastLoginTime.DayOfYear != ServerTime.DayOfYear)
             {
-                m_archiveLevel[8] = 0;
+                m_archiveLevel[(int)AchievementType.weichat] = 0;
             }
             else
             {
-                m_archiveLevel[8] = 1;
+                m_archiveLevel[(int)AchievementType.weichat] = 1;
             }
         }
         else
         {
-            m_archiveLevel[8] = 0;
+            m_archiveLevel[(int)AchievementType.weichat] = 0;
         }
 
 
@@ -1402,9 +1400,9 @@ public class LoginManager : SynState
         SaveDataInJson.Instance.SetIntArray("StageScores", GlobalVars.StageScoreArray);
         SaveDataInJson.Instance.SetIntArray("StageFailed", GlobalVars.StageFailedArray);
 
-        int[] skills = new int[13];
+        int[] skills = new int[SkillManager.SKILL_COUNT];
         string[] skillstr = ht["skill"].ToString().Split('|');
-        for (int i = 0; i < 13; i++)
+        for (int i = 0; i < SkillManager.SKILL_COUNT; i++)
         {
             int s1 = int.Parse(skillstr[i]);
             SkillManager.m_Skills[i].m_curLevel = Mathf.Max(SkillManager.m_Skills[i].m_curLevel, s1);
@@ -1867,15 +1865,15 @@ public class LoginManager : SynState
     public void checkDay()
     {
         DateTime d = DateTime.UtcNow;
-        bool isSameDay = true;
+        bool isNewDay = true;
         if (SaveDataInJson.Instance.HasKeyInt("lastDayTime"))
         {
             string t = SaveDataInJson.Instance.GetString("lastDayTime");
             DateTime last = DateTime.Parse(t);
-            isSameDay = d > last && (last.Year != d.Year || last.Month != d.Month || last.Day != d.Day);
+            isNewDay = d > last && (last.Year != d.Year || last.Month != d.Month || last.Day != d.Day);
         }
 
-        if (isSameDay)
+        if (isNewDay)
         {
             m_askedFriends.Clear();
             m_giveHeartFriends.Clear();
@@ -2119,7 +2117,7 @@ public class LoginManager : SynState
         m_kiiFriends.Clear();
         m_friends.Clear();
         m_friendsLevel.Clear();
-        for (int i = 0; i < 13; i++)
+        for (int i = 0; i < SkillManager.SKILL_COUNT; i++)
         {
             SkillManager.m_Skills[i].m_curLevel = 0;
         }
@@ -2155,8 +2153,8 @@ public class LoginManager : SynState
         SaveDataInJson.Instance.SetInt("StageAvailableCount", GlobalVars.AvailabeStageCount);
         SaveDataInJson.Instance.SetInt("HeadStagePos", GlobalVars.HeadStagePos);
         SaveDataInJson.Instance.DeleteKey("moonCoin", true);
-        int[] skillList = new int[13];
-        for (int i = 0; i < 13; i++)
+        int[] skillList = new int[SkillManager.SKILL_COUNT];
+        for (int i = 0; i < SkillManager.SKILL_COUNT; i++)
         {
             skillList[i] = 0;
         }
@@ -2275,8 +2273,8 @@ public class LoginManager : SynState
                 return;
             }
 
-            int a = (int)ht["archive"];
-            m_archiveLevel[a] = (int)ht["level"];
+            int archive = (int)ht["archive"];
+            m_archiveLevel[archive] = (int)ht["level"];
 
             AntiCheat c = new AntiCheat(0);
             SaveDataInJson.Instance.saveAntiCheat("localGold", c);
@@ -2286,7 +2284,7 @@ public class LoginManager : SynState
             SaveDataInJson.Instance.saveAntiCheat("moonCoin", c);
 
             UINoMoreHearts.m_isDiscount = false;
-            if (a == 3)
+            if (archive == (int)AchievementType.Login)
             {
                 if (ht.ContainsKey("loginTime"))
                 {
@@ -2303,7 +2301,7 @@ public class LoginManager : SynState
                 }
             }
 
-            if (a == 8)
+            if (archive == (int)AchievementType.weichat)
             {
                 if (ht.ContainsKey("wxTime"))
                 {
@@ -2315,7 +2313,7 @@ public class LoginManager : SynState
                 }
                 GlobalVars.AddHeart(1);
             }
-            AchiveState s = DataManager.Instance.getAchivementState((AchievementType)a);
+            AchiveState s = DataManager.Instance.getAchivementState((AchievementType)archive);
             s.refreshState();
             m_updateArchiveCallback(true);
         }
@@ -2635,8 +2633,8 @@ public class LoginManager : SynState
 
     public void GetMySelfHeadPhoto(Action<Texture2D> callback, bool force_update = false)
     {
-        bool r_u_troll = force_update || m_userHeadPhoto == null;
-        if (!r_u_troll)
+        bool needFetch = force_update || m_userHeadPhoto == null;
+        if (!needFetch)
         {
             callback(m_userHeadPhoto);
             return;
