@@ -278,9 +278,9 @@ public class DefaultTestTactic
         }
     }
 
-    private void RefreshRange(float target_complete_process)
+    private void RefreshRange(float resource_process)
     {
-        float segment_process = RefreshProcess(target_complete_process);
+        float segment_process = RefreshProcess(resource_process);
         for (int i = 0; i < mRanges.Length; ++i)
         {
             // The blend uses the position inside the segment, and Mathf.Lerp clamps it to 0..1.
@@ -356,13 +356,13 @@ public class DefaultTestTactic
             // Leading colors beyond the four weights get weight 1. With fewer colors, only the
             // first weights are used. Example: 5 colors on NORMAL give 1, 2.2, 3.2, 4.2, 4.7, then
             // 2127, 4680, 6808, 8936, ~10000.
-            int dridx = level.Length - section.Length;
-            if (dridx > 0)
+            int extra_color_count = level.Length - section.Length;
+            if (extra_color_count > 0)
             {
                 for (int i = 0; i < level.Length; ++i)
                 {
-                    if (i >= dridx)
-                        total += section[i - dridx];
+                    if (i >= extra_color_count)
+                        total += section[i - extra_color_count];
                     else total += 1;
                     level[i] = total;
                 }

@@ -232,9 +232,7 @@ public class KTPlayPlatform : SocialPlatform
     }
     private KTUser GetCurrentAccount()
     {
-        KTUser ktuser = null;
-        ktuser = KTAccountManager.CurrentAccount();
-        return ktuser;
+        return KTAccountManager.CurrentAccount();
     }
     
     
@@ -449,8 +447,8 @@ public class KTPlayPlatform : SocialPlatform
             var reqData = (Dictionary<string, object>)data[i];
             if (reqData.ContainsKey(@"data"))
             {
-                var datex = (Dictionary<string, object>)reqData["from"];
-                string fromId = "fb"+datex["id"].ToString();
+                var fromData = (Dictionary<string, object>)reqData["from"];
+                string fromId = "fb"+fromData["id"].ToString();
                 string type = reqData["data"].ToString();
                 SocialRequest sr = new SocialRequest(fromId,reqData["id"].ToString(), type);
                 this.m_receivesRequest.Add(sr);
@@ -595,11 +593,10 @@ public class KTPlayPlatform : SocialPlatform
                 {
                     success = true;
                     ArrayList friendList = friendShipCallbackParams.friendList;
-                    ArrayList ktuserArray = friendList;
-                    int ktuserArrayLength = ktuserArray.Count;
+                    int ktuserArrayLength = friendList.Count;
                     for (int i = 0; i < ktuserArrayLength; ++i)
                     {
-                        KTUser ktuser = (KTUser)ktuserArray[i];
+                        KTUser ktuser = (KTUser)friendList[i];
                         this.m_friendsList.Add(ktuser);
                         string statusx = "[------Unity------] FriendShip KTPlayFriendShipEventFriendList:::   currentUser:" +
                                         ktuser.userId +

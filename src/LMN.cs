@@ -444,7 +444,7 @@ public class LMN
 	{
 		int c = 0;
 		
-		long now_sec	=	(long)(DateTime.UtcNow.Ticks/(long)TimeSpan.TicksPerSecond);
+		long now_sec	=	DateTime.UtcNow.Ticks/TimeSpan.TicksPerSecond;
 		long last_min	=	now_sec - span;
 		
 		for(int i = 0; i<mFailLog.Count;++i)
@@ -466,7 +466,7 @@ public class LMN
 	{
 		if(mIsFirstPlay)
 			return true;
-		long now_sec	=	(long)(DateTime.UtcNow.Ticks/(long)TimeSpan.TicksPerSecond);
+		long now_sec	=	DateTime.UtcNow.Ticks/TimeSpan.TicksPerSecond;
 		if(mComback3Hours < now_sec - 3600*3 && GlobalVars.ComebackDays > 0.125f)
 		{
 			mComback3Hours	=	now_sec;
@@ -476,7 +476,7 @@ public class LMN
 		{
 			int fail_count	=	GetFailCountInLastSeconds(3600);
 			
-			long last_hour	=	(long)(DateTime.UtcNow.Ticks/(long)TimeSpan.TicksPerSecond - 3600);
+			long last_hour	=	DateTime.UtcNow.Ticks/TimeSpan.TicksPerSecond - 3600;
 			
 			if(fail_count < GlobalVars.MaxHeartCount || mValidBuyHeartTime > last_hour)
 				return true;
@@ -487,7 +487,7 @@ public class LMN
 
 	public void OnValidBuy()
 	{
-		mValidBuyHeartTime	=	(long)(DateTime.UtcNow.Ticks/(long)TimeSpan.TicksPerSecond);
+		mValidBuyHeartTime	=	DateTime.UtcNow.Ticks/TimeSpan.TicksPerSecond;
 		if(!PlayerPrefs.HasKey("ValidBuyCount"))
 		{
 			PlayerPrefs.SetInt("ValidBuyCount",0);
@@ -533,15 +533,14 @@ public class LMN
 	/// </summary>
 	public void AddFailLog()
 	{
-		int interval	=	SAVE_INTERVAL;
 		
-		long now		=	(long)(DateTime.UtcNow.Ticks/(long)TimeSpan.TicksPerSecond);
+		long now		=	DateTime.UtcNow.Ticks/TimeSpan.TicksPerSecond;
 		if(mFailLog.Count==0)
 		{
 			mFailLog.Add(new FailLogData(now,0));
 		}
 		
-		if(mFailLog[mFailLog.Count-1].time + interval < now)
+		if(mFailLog[mFailLog.Count-1].time + SAVE_INTERVAL < now)
 		{
 			mFailLog.Add(new FailLogData(now,0));
 		}
@@ -559,7 +558,7 @@ public class LMN
 	/// </summary>
 	public void DeleteLongBefore()
 	{
-		long now_sec	=	(long)(DateTime.UtcNow .Ticks/(long)TimeSpan.TicksPerSecond);
+		long now_sec	=	DateTime.UtcNow.Ticks/TimeSpan.TicksPerSecond;
 		long left_bound	=	now_sec - 3*86400;
 		int d	=	0;
 		for(int i = 0; i <mFailLog.Count ; ++i)

@@ -36,13 +36,13 @@ public class LevelsExpSPConfig {
         var keys = levelsExpCo.GetKeys();
         foreach (var key in keys) {
             string str = levelsExpCo.GetStringValue(key);
-            string[] tmps = str.Split(' ');
+            string[] tokens = str.Split(' ');
             string[] vals = new string[2];
             int j = 0;
-            for (int i = 0; i < tmps.Length && j < vals.Length; i++) {
-                if (string.IsNullOrEmpty(tmps[i]) || tmps[i] == " ")
+            for (int i = 0; i < tokens.Length && j < vals.Length; i++) {
+                if (string.IsNullOrEmpty(tokens[i]) || tokens[i] == " ")
                     continue;
-                vals[j] = tmps[i];
+                vals[j] = tokens[i];
                 j++;
             }
             try {

@@ -193,7 +193,7 @@ public class PlayerModel
         return 0;
     }
 
-    public float GetGATacticTargetCompleted(int t)
+    public float GetGATacticTargetLeft(int t)
     {
         if (mGATacticFailCount.ContainsKey(t))
         {
@@ -217,38 +217,38 @@ public class PlayerModel
 
     private void SendGATactic(int tactic_when_pass)
     {
-        int[] twenty_sections = new int[]
+        int[] win_count_tactics = new int[]
         {
             2, 3, 4, 5, 6, 7
         };
-        for (int i = 0; i < twenty_sections.Length; i++)
+        for (int i = 0; i < win_count_tactics.Length; i++)
         {
             // For tactics 2 to 7 the event reports wins (1 only for the tactic that cleared) and
             // total tries. Total tries is that win plus the stored failures.
-            int summary = (tactic_when_pass == twenty_sections[i]) ? 1 : 0;
-            Debug.Log("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + twenty_sections[i] + "WinCount " + summary);
-            Debug.Log("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + twenty_sections[i] + "TotalCount " + (summary + mInstance.GetGATacticFailCount(twenty_sections[i])));
-            Debug.Log("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + twenty_sections[i] + "GameTargetLeft " + mInstance.GetGATacticTargetCompleted(twenty_sections[i]));
-            GA.API.Design.NewEvent("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + twenty_sections[i] + "WinCount", summary);
-            GA.API.Design.NewEvent("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + twenty_sections[i] + "TotalCount", summary + mInstance.GetGATacticFailCount(twenty_sections[i]));
-            GA.API.Design.NewEvent("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + twenty_sections[i] + "GameTargetLeft", mInstance.GetGATacticTargetCompleted(twenty_sections[i]));
+            int win_count = (tactic_when_pass == win_count_tactics[i]) ? 1 : 0;
+            Debug.Log("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + win_count_tactics[i] + "WinCount " + win_count);
+            Debug.Log("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + win_count_tactics[i] + "TotalCount " + (win_count + mInstance.GetGATacticFailCount(win_count_tactics[i])));
+            Debug.Log("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + win_count_tactics[i] + "GameTargetLeft " + mInstance.GetGATacticTargetLeft(win_count_tactics[i]));
+            GA.API.Design.NewEvent("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + win_count_tactics[i] + "WinCount", win_count);
+            GA.API.Design.NewEvent("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + win_count_tactics[i] + "TotalCount", win_count + mInstance.GetGATacticFailCount(win_count_tactics[i]));
+            GA.API.Design.NewEvent("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + win_count_tactics[i] + "GameTargetLeft", mInstance.GetGATacticTargetLeft(win_count_tactics[i]));
         }
 
-        int[] five_sections = new int[]
+        int[] fail_count_tactics = new int[]
         {
             9, 10, 11, 12
         };
         // For tactics 9 to 12 the event reports the failure count itself instead of a win count,
         // with the same total and leftover-target figures.
-        for(int i = 0; i < five_sections.Length; i++)
+        for(int i = 0; i < fail_count_tactics.Length; i++)
         {
-            int summary = (tactic_when_pass == five_sections[i])? 1: 0;
-            Debug.Log("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + five_sections[i] + "FailCount " + mInstance.GetGATacticFailCount(five_sections[i]));
-            Debug.Log("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + five_sections[i] + "TotalCount "+(summary + mInstance.GetGATacticFailCount(five_sections[i])));
-            Debug.Log("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + five_sections[i] + "GameTargetLeft " + mInstance.GetGATacticTargetCompleted(five_sections[i]));
-            GA.API.Design.NewEvent("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + five_sections[i] + "FailCount", mInstance.GetGATacticFailCount(five_sections[i]));
-            GA.API.Design.NewEvent("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + five_sections[i] + "TotalCount", summary + mInstance.GetGATacticFailCount(five_sections[i]));
-            GA.API.Design.NewEvent("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + five_sections[i] + "GameTargetLeft", mInstance.GetGATacticTargetCompleted(five_sections[i]));
+            int win_count = (tactic_when_pass == fail_count_tactics[i])? 1: 0;
+            Debug.Log("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + fail_count_tactics[i] + "FailCount " + mInstance.GetGATacticFailCount(fail_count_tactics[i]));
+            Debug.Log("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + fail_count_tactics[i] + "TotalCount "+(win_count + mInstance.GetGATacticFailCount(fail_count_tactics[i])));
+            Debug.Log("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + fail_count_tactics[i] + "GameTargetLeft " + mInstance.GetGATacticTargetLeft(fail_count_tactics[i]));
+            GA.API.Design.NewEvent("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + fail_count_tactics[i] + "FailCount", mInstance.GetGATacticFailCount(fail_count_tactics[i]));
+            GA.API.Design.NewEvent("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + fail_count_tactics[i] + "TotalCount", win_count + mInstance.GetGATacticFailCount(fail_count_tactics[i]));
+            GA.API.Design.NewEvent("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + fail_count_tactics[i] + "GameTargetLeft", mInstance.GetGATacticTargetLeft(fail_count_tactics[i]));
         }
         Debug.Log("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:LastPlay" + GlobalVars.ComebackDays);
         GA.API.Design.NewEvent("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:LastPlay", GlobalVars.ComebackDays);

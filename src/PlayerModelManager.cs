@@ -156,10 +156,10 @@ public class PlayerModelManager {
             int win_count = tactic_when_pass == PassTarget[i] ? 1 : 0;
             Debug.Log("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + PassTarget[i] + "WinCount " + (win_count));
             Debug.Log("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + PassTarget[i] + "TotalCount " + (win_count + mInstance.GetGATacticFailCount(PassTarget[i])));
-            Debug.Log("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + PassTarget[i] + "GameTargetLeft " + (mInstance.GetGATacticTargetCompleted(PassTarget[i])));
+            Debug.Log("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + PassTarget[i] + "GameTargetLeft " + (mInstance.GetGATacticTargetLeft(PassTarget[i])));
             GA.API.Design.NewEvent("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + PassTarget[i] + "WinCount", (float)win_count);
             GA.API.Design.NewEvent("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + PassTarget[i] + "TotalCount", (float)(win_count + mInstance.GetGATacticFailCount(PassTarget[i])));
-            GA.API.Design.NewEvent("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + PassTarget[i] + "GameTargetLeft", mInstance.GetGATacticTargetCompleted(PassTarget[i]));
+            GA.API.Design.NewEvent("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + PassTarget[i] + "GameTargetLeft", mInstance.GetGATacticTargetLeft(PassTarget[i]));
         }
 
         int[] UnPassTarget = { 9, 10, 11, 12 };
@@ -168,10 +168,10 @@ public class PlayerModelManager {
             int win_count = tactic_when_pass == UnPassTarget[i] ? 1 : 0;
             Debug.Log("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + UnPassTarget[i] + "FailCount " + (mInstance.GetGATacticFailCount(UnPassTarget[i])));
             Debug.Log("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + UnPassTarget[i] + "TotalCount " + (win_count + mInstance.GetGATacticFailCount(UnPassTarget[i])));
-            Debug.Log("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + UnPassTarget[i] + "GameTargetLeft " + (mInstance.GetGATacticTargetCompleted(UnPassTarget[i])));
+            Debug.Log("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + UnPassTarget[i] + "GameTargetLeft " + (mInstance.GetGATacticTargetLeft(UnPassTarget[i])));
             GA.API.Design.NewEvent("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + UnPassTarget[i] + "FailCount", (float)mInstance.GetGATacticFailCount(UnPassTarget[i]));
             GA.API.Design.NewEvent("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + UnPassTarget[i] + "TotalCount", (float)(win_count + mInstance.GetGATacticFailCount(UnPassTarget[i])));
-            GA.API.Design.NewEvent("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + UnPassTarget[i] + "GameTargetLeft", mInstance.GetGATacticTargetCompleted(UnPassTarget[i]));
+            GA.API.Design.NewEvent("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + UnPassTarget[i] + "GameTargetLeft", mInstance.GetGATacticTargetLeft(UnPassTarget[i]));
         }
     }
 
@@ -223,7 +223,7 @@ public class PlayerModelManager {
         return 0;
     }
 
-    public float GetGATacticTargetCompleted(int t)
+    public float GetGATacticTargetLeft(int t)
     {
         if (mGATacticFailCount.ContainsKey(t))
         {

@@ -508,7 +508,7 @@ public class TacticLibrary {
             string[] val = op.GetStringValue(key).Split(new char[]{' '});
 
             PlayerTactic tactic = new PlayerTactic(key);
-            tactic.SetDefaultDifficulty((DifficultyType)(int)System.Enum.Parse(typeof(DifficultyType), val[0]));
+            tactic.SetDefaultDifficulty((DifficultyType)System.Enum.Parse(typeof(DifficultyType), val[0]));
 
             tactic.SetRanges(val[1], val[2], val[3], val[4], val[5], val[6], val[7]);
 

@@ -37,8 +37,8 @@ public class StageChooserList
 			mConfigFileName	=	filename;
 		}
 		
-		string[] array_two	=	mConfigFileName.Split('_');
-		mNameForReport		=	array_two[array_two.Length-1];
+		string[] name_parts	=	mConfigFileName.Split('_');
+		mNameForReport		=	name_parts[name_parts.Length-1];
 		if(mText!=null)
 		{
 			Debug.Log("PlayerModel: Load StageChooserList file success: "+mConfigFileName);

@@ -171,8 +171,8 @@ public class TacticChooser
 		}
 		Hashtable root_dict	=	JSON.JsonDecode(mText.text) as Hashtable;
 		
-		ArrayList	comeback_file_list	=	root_dict["ComebackList"] as ArrayList;
-		foreach(object data in comeback_file_list)
+		ArrayList	data_list	=	root_dict["ComebackList"] as ArrayList;
+		foreach(object data in data_list)
 		{
 			Hashtable json_data	=	data as Hashtable;
 			ComebackData cb_data	=	new ComebackData();
@@ -180,13 +180,13 @@ public class TacticChooser
 			mComebackList.Add(cb_data);
 		}
 		
-		comeback_file_list	=	root_dict["FailDataList"] as ArrayList;
-		foreach(object data in comeback_file_list)
+		data_list	=	root_dict["FailDataList"] as ArrayList;
+		foreach(object data in data_list)
 		{
 			Hashtable json_data	=	data as Hashtable;
-			FailData cb_data	=	new FailData();
-			cb_data.Parse(json_data);
-			mFailDataList.Add(cb_data);
+			FailData fail_data	=	new FailData();
+			fail_data.Parse(json_data);
+			mFailDataList.Add(fail_data);
 		}
 	}
 	

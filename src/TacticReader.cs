@@ -19,7 +19,7 @@ public class TacticReader
             if (key.StartsWith("//")) continue;
             string[] vals = co.GetStringValue(key).Split(' ');
             DefaultTestTactic newtactic = new DefaultTestTactic(key);
-            newtactic.SetBeginDifficult((DifficultyType)(int)Enum.Parse(typeof(DifficultyType), vals[0]));
+            newtactic.SetBeginDifficult((DifficultyType)Enum.Parse(typeof(DifficultyType), vals[0]));
             newtactic.ReadRange(vals[1], vals[2], vals[3], vals[4], vals[5], vals[6], vals[7], vals[8], vals[9]);
             mTactics.Add(newtactic);
         }
