@@ -533,7 +533,6 @@ public class LMN
 	/// </summary>
 	public void AddFailLog()
 	{
-		
 		long now		=	DateTime.UtcNow.Ticks/TimeSpan.TicksPerSecond;
 		if(mFailLog.Count==0)
 		{
